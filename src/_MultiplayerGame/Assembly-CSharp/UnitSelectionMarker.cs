@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class UnitSelectionMarker : MonoBehaviour {
+
+    void Start() {
+        
+    }
+
+    void Update ()
+    {
+    }
+}
