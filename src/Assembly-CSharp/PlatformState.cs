@@ -1,0 +1,19 @@
+public enum PlatformState
+{
+    UB,
+    B,
+    D,
+    C,
+    C1,
+    C2,
+    C3,
+    C4,
+    P1A,
+    P2A,
+    P3A,
+    P4A,
+    P1B,
+    P2B,
+    P3B,
+    P4B
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+//Marks the summoning highlight spawned on a free platform
+public class SummonParticle : MonoBehaviour
+{
+}

@@ -1,0 +1,7 @@
+public enum CardType
+{
+    MONSTER,
+    MAGIC,
+    TRAP,
+    HERO
+}

@@ -1,0 +1,7 @@
+public enum LowPolyEditorTool
+{
+    NONE,
+    RAISE,
+    LOWER,
+    COPY_HEIGHT
+}

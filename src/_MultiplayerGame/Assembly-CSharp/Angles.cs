@@ -1,0 +1,6 @@
+public enum Angles
+{
+    ORTHOGONAL,
+    DIAGONAL,
+    BOTH
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class BossLife : MonoBehaviour
+{
+    public void setHealth(int health)
+    {
+        GetComponentInChildren<TextMesh>().text = "" + health;
+    }
+}
