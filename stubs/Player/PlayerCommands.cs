@@ -12,9 +12,9 @@ public partial class PlayerHost
 {
     GameObject hover;
 
-    static EventSystem Events => EventSystem.current;
+    static EventSystem Events => UnityEngine.Object.FindObjectOfType<EventSystem>();
 
-    static PointerEventData Pointer(int button = 0) => new PointerEventData(Events) { button = (PointerEventData.InputButton)button, clickCount = 1 };
+    static PointerEventData Pointer(int button = 0) => new PointerEventData(Events) { button = (PointerEventData.InputButton)button };
 
     static bool IsUi(GameObject go) => go.GetComponentInParent<Canvas>() != null;
 
@@ -22,7 +22,8 @@ public partial class PlayerHost
     static void SelectFor(GameObject go)
     {
         var target = go != null && go.GetComponent<Selectable>() != null ? go : null;
-        if (Events.currentSelectedGameObject != target) Events.SetSelectedGameObject(target);
+        var es = target != null ? EventSystem.current : Events;
+        if (es != null && es.currentSelectedGameObject != target) es.SetSelectedGameObject(target);
     }
 
     void Hover(GameObject go)
@@ -120,7 +121,8 @@ public partial class PlayerHost
         if (w.Count < 1 || w.Count > 2) return "key: expects KEY [SECONDS]";
         if (!Enum.TryParse(w[0], true, out KeyCode key) || int.TryParse(w[0], out _)) return "key " + w[0] + ": no such key";
         if (w.Count == 2 && !float.TryParse(w[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _)) return "key: expects SECONDS";
-        var field = Events.currentSelectedGameObject?.GetComponent<InputField>();
+        var selected = Events != null ? Events.currentSelectedGameObject : null;
+        var field = selected != null ? selected.GetComponent<InputField>() : null;
         Input.SetKey(key, true);
         Frames(w.Count == 2 ? FramesFor(w[1]) : 1);
         Input.SetKey(key, false);
@@ -137,7 +139,8 @@ public partial class PlayerHost
         Hover(go);
         SelectFor(go);
         if (!field.isFocused) field.ActivateInputField();
-        field.text = "";
+        if (text.Length == 0) field.text = "";
+        else field.SetTextWithoutNotify("");
         foreach (char ch in text) field.text += ch;
         return "typed \"" + field.text + "\"";
     }
@@ -189,7 +192,7 @@ public partial class PlayerHost
             SelectFor(go);
             object result;
             try { result = m.Invoke(c, values); }
-            catch (TargetInvocationException e) { return "called " + c.GetType().Name + "." + name + ": " + e.InnerException; }
+            catch (TargetInvocationException e) { return "called " + c.GetType().Name + "." + name + ": " + e.InnerException?.GetType().Name + ": " + e.InnerException?.Message; }
             return "called " + c.GetType().Name + "." + name + (m.ReturnType == typeof(void) ? "" : " = " + result);
         }
         return "no " + name + " takes " + (args.Count == 0 ? "no arguments" : string.Join(" ", args));

@@ -25,7 +25,6 @@ public partial class PlayerHost
     readonly object outLock = new object();
     StringBuilder capture;
     bool quit;
-    InputField focused;
     readonly Stopwatch clock = Stopwatch.StartNew();
     double nextFrame;
     long frameCount;
@@ -54,7 +53,7 @@ public partial class PlayerHost
         SceneKit.MasterPort = 1306;
         for (int i = 0; i < args.Length; i++)
         {
-            if (args[i] == "--url" && i + 1 < args.Length) SceneKit.ServerUrl = args[++i];
+            if (args[i] == "--url" && i + 1 < args.Length) SceneKit.ServerUrl = args[++i].EndsWith("/") ? args[i] : args[i] + "/";
             else if (args[i] == "--master" && i + 1 < args.Length)
             {
                 string[] hp = args[++i].Split(':');
@@ -66,7 +65,8 @@ public partial class PlayerHost
         PlayerLoop.Reset();
         PlayerLoop.log = Print;
         quit = false;
-        focused = null;
+        hover = null;
+        EventSystem.pointerOverObject = null;
         return Capture(() =>
         {
             GameFolder.Prepare();

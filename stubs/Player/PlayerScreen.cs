@@ -48,7 +48,7 @@ public partial class PlayerHost
                 case Toggle t: yield return "Toggle " + (t.isOn ? "on" : "off") + Interactable(t); break;
                 case Dropdown d: yield return "Dropdown " + d.value + " " + Quote(d.options.Count > d.value ? d.options[d.value].text : "") + " of " + string.Join("|", d.options.Select(o => o.text)) + Interactable(d); break;
                 case Button bt: yield return "Button" + (bt.IsInteractable() ? "" : " not interactable"); break;
-                case Image i: yield return "Image " + Hex(i.color) + (i.sprite != null ? " sprite " + i.sprite.name : "") + (i.fillAmount < 1f ? " fill " + Num(i.fillAmount) : ""); break;
+                case Image i: yield return "Image " + Hex(i.color) + (i.sprite != null && i.sprite.name != "blank" ? " sprite " + i.sprite.name : "") + (i.fillAmount < 1f ? " fill " + Num(i.fillAmount) : ""); break;
                 case TextMesh tm: yield return "TextMesh " + Quote(tm.text); break;
                 case SpriteRenderer sr: yield return "SpriteRenderer " + (sr.sprite != null ? sr.sprite.name : "none") + " " + Hex(sr.color); break;
                 case Renderer r: yield return r.GetType().Name + (r.sharedMaterial != null ? " " + Hex(r.sharedMaterial.color) : ""); break;

@@ -13,37 +13,17 @@ public static class SceneKit
     public static string MasterHost = "127.0.0.1";
     public static int MasterPort = 1306;
 
-    static List<(GameObject go, bool active)> pendingRoots;
     static Sprite blankSprite;
-
-    // Runs a builder the way a scene loads: every object exists with its fields set before any Awake.
-    public static Action Scene(Action build) => () =>
-    {
-        var roots = pendingRoots = new List<(GameObject, bool)>();
-        try { build(); }
-        finally { pendingRoots = null; }
-        foreach (var (go, active) in roots)
-            if (go != null && active) go.SetActive(true);
-    };
 
     public static GameObject Obj(string name, Transform parent = null, params Type[] components)
     {
         var go = new GameObject(name);
         if (parent != null) go.transform.SetParent(parent, false);
-        else if (pendingRoots != null) { go.SetActive(false); pendingRoots.Add((go, true)); }
         foreach (var t in components) Add(go, t);
         return go;
     }
 
     public static T Obj<T>(string name, Transform parent = null) where T : Component => (T)Add(Obj(name, parent), typeof(T));
-
-    public static void Hide(GameObject go)
-    {
-        if (pendingRoots != null)
-            for (int i = 0; i < pendingRoots.Count; i++)
-                if (pendingRoots[i].go == go) { pendingRoots[i] = (go, false); return; }
-        go.SetActive(false);
-    }
 
     public static GameObject Prefab(string name, params Type[] components)
     {
@@ -108,14 +88,14 @@ public static class SceneKit
 
     public static Canvas Canvas(string name = "Canvas")
     {
-        if (pendingRoots == null ? UnityEngine.Object.FindObjectOfType<EventSystem>() == null : !pendingRoots.Exists(r => r.go.GetComponent<EventSystem>() != null))
+        if (UnityEngine.Object.FindObjectOfType<EventSystem>() == null)
             Obj("EventSystem", null, typeof(EventSystem));
         return Obj<Canvas>(name);
     }
 
     public static Camera MainCamera(Vector3 position, Vector3 euler)
     {
-        var go = Obj("Main Camera", null, typeof(Camera), typeof(AudioListener));
+        var go = Obj("Main Camera", null, typeof(Camera));
         go.tag = "MainCamera";
         go.transform.position = position;
         go.transform.eulerAngles = euler;

@@ -5,6 +5,8 @@ public class CameraController : MonoBehaviour
     //Set after moving the camera from outside, so panning continues from there
     public bool forcePanningUpdate;
 
+    //Units per second, times the player's setting
+    public float panSpeed = 10;
     public float smoothing = 10;
 
     private Vector3 target;
@@ -37,7 +39,7 @@ public class CameraController : MonoBehaviour
         if (Input.GetKey(KeyCode.A) || Input.GetKey(KeyCode.LeftArrow))
             move -= right;
 
-        target += move * Userdata.current.camMovementSpeed * Time.deltaTime;
+        target += move * panSpeed * Userdata.current.camMovementSpeed * Time.deltaTime;
         target += transform.forward * Input.mouseScrollDelta.y * Userdata.current.camZoomSpeed;
 
         transform.position = Vector3.Lerp(transform.position, target, smoothing * Time.deltaTime);

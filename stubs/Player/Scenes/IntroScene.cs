@@ -8,6 +8,7 @@ public static class IntroScene
         SceneKit.MainCamera(new Vector3(0, 1, -10), Vector3.zero);
         var sound = SceneKit.Obj<AudioSource>("Sound");
         sound.playOnAwake = true;
+        sound.Play();
         var canvas = SceneKit.Canvas().transform;
         SceneKit.Image("Background", canvas, Color.black);
         var logo = SceneKit.Image("IntroTexture", canvas, new Color(1, 1, 1, 0));

@@ -6,8 +6,7 @@ public static class RevolutionScene
     public static void Build()
     {
         SceneKit.MainCamera(new Vector3(0, 1, -10), Vector3.zero);
-        var sound = SceneKit.Obj<AudioSource>("Sound");
-        sound.playOnAwake = true;
+        SceneKit.Obj<AudioSource>("Sound").playOnAwake = false;
         var canvas = SceneKit.Canvas().transform;
         SceneKit.Image("Background", canvas, Color.black);
         var intro = SceneKit.Obj<SoundIntro>("SoundIntro");

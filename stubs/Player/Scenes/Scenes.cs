@@ -5,13 +5,13 @@ public static class Scenes
 {
     public static void RegisterAll()
     {
-        PlayerLoop.RegisterScene(PlayerHost.FirstScene, SceneKit.Scene(UpdaterScene.Build));
-        PlayerLoop.RegisterScene("intro", SceneKit.Scene(IntroScene.Build));
-        PlayerLoop.RegisterScene("revolution", SceneKit.Scene(RevolutionScene.Build));
-        PlayerLoop.RegisterScene("menu", SceneKit.Scene(MenuScene.Build));
-        PlayerLoop.RegisterScene("singleplayer", SceneKit.Scene(SinglePlayerScene.Build));
-        PlayerLoop.RegisterScene("game", SceneKit.Scene(GameScene.Build));
-        PlayerLoop.RegisterScene("mapeditor", SceneKit.Scene(MapEditorScene.Build));
+        PlayerLoop.RegisterScene(PlayerHost.FirstScene, UpdaterScene.Build);
+        PlayerLoop.RegisterScene("intro", IntroScene.Build);
+        PlayerLoop.RegisterScene("revolution", RevolutionScene.Build);
+        PlayerLoop.RegisterScene("menu", MenuScene.Build);
+        PlayerLoop.RegisterScene("singleplayer", SinglePlayerScene.Build);
+        PlayerLoop.RegisterScene("game", GameScene.Build);
+        PlayerLoop.RegisterScene("mapeditor", MapEditorScene.Build);
         PlayerLoop.RegisterScene("tutorial", () => { });
         PlayerLoop.RegisterScene("development", () => { });
         Resources.Register("LoadingIndicator", LoadingIndicatorPrefab());

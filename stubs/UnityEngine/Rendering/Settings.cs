@@ -12,6 +12,11 @@ namespace UnityEngine
 
     internal static class RenderState
     {
+#pragma warning disable CA2255
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void Hook() => PlayerLoop.onReset += Reset;
+#pragma warning restore CA2255
+
         internal static void Reset()
         {
             QualitySettings.Reset();

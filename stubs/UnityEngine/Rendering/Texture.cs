@@ -11,8 +11,8 @@ namespace UnityEngine
     {
         internal int w, h;
         internal Color32[] pixels = new Color32[0];
-        public virtual int width { get => w; set => w = value; }
-        public virtual int height { get => h; set => h = value; }
+        public int width => w;
+        public int height => h;
         public FilterMode filterMode = FilterMode.Bilinear;
         public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
         public int anisoLevel = 1;
