@@ -43,8 +43,6 @@ public class INIParser
         return data.Sections[section];
     }
 
-    public bool IsSectionExists(string section) => data.Sections.ContainsSection(section);
-
     public bool IsKeyExists(string section, string key) => Keys(section, false)?.ContainsKey(key) == true;
 
     public string ReadValue(string section, string key, string defaultValue) =>
@@ -56,13 +54,12 @@ public class INIParser
     public float ReadValue(string section, string key, float defaultValue) =>
         float.TryParse(ReadValue(section, key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
 
-    public double ReadValue(string section, string key, double defaultValue) =>
-        double.TryParse(ReadValue(section, key, null), NumberStyles.Float, CultureInfo.InvariantCulture, out double v) ? v : defaultValue;
-
     public bool ReadValue(string section, string key, bool defaultValue)
     {
         string s = ReadValue(section, key, null)?.Trim();
-        return s == "1" || (s == "0" ? false : bool.TryParse(s, out bool v) ? v : defaultValue);
+        if (s == "1" || s == "0")
+            return s == "1";
+        return bool.TryParse(s, out bool v) ? v : defaultValue;
     }
 
     public void WriteValue(string section, string key, string value)
@@ -74,6 +71,5 @@ public class INIParser
 
     public void WriteValue(string section, string key, int value) => WriteValue(section, key, value.ToString(CultureInfo.InvariantCulture));
     public void WriteValue(string section, string key, float value) => WriteValue(section, key, value.ToString("R", CultureInfo.InvariantCulture));
-    public void WriteValue(string section, string key, double value) => WriteValue(section, key, value.ToString("R", CultureInfo.InvariantCulture));
     public void WriteValue(string section, string key, bool value) => WriteValue(section, key, value ? "1" : "0");
 }

@@ -1,5 +1,6 @@
 using System.IO;
 using UnityEngine;
+using UnityEngine.UI;
 
 public class Translator
 {
@@ -45,12 +46,15 @@ public class Translator
         return lang_ini.ReadValue(section, key, fallback);
     }
 
-    //Sets the texts of the screen's StaticTranslations again
+    //Sets the texts of the screen's StaticTranslations again, those on hidden panels too
     public void TranslateScreen()
     {
-        foreach (StaticTranslation st in Object.FindObjectsOfType<StaticTranslation>())
+        foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>())
         {
-            st.SendMessage("Start");
+            foreach (StaticTranslation st in canvas.GetComponentsInChildren<StaticTranslation>(true))
+            {
+                st.GetComponent<Text>().text = getTranslation(st.section == "" ? "text" : st.section, st.key);
+            }
         }
     }
 }
