@@ -165,6 +165,9 @@ namespace ServerStandIn
             return u;
         }
 
+        // The levels a user has reached, as singleplayer.php hands them out (a won level would add to it).
+        public void SetProgress(string userid, string progress) { lock (gate) UserFor(userid).progress = progress; }
+
         // Deck text as Deck.fromString reads it: "ID\tNAME\tCARD\tAMOUNT\tCARD\tAMOUNT..." (usercards: the cards part only).
         static string CardsText(IEnumerable<KeyValuePair<int, int>> cards) => string.Join("\t", cards.Select(c => c.Key + "\t" + c.Value));
 
