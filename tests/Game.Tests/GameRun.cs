@@ -14,6 +14,7 @@ public sealed class GameRun : IDisposable
 
     public GameRun(string scene = "updater", string[] script = null, Action<string> prepare = null)
     {
+        System.Threading.ThreadPool.SetMinThreads(8, 8);
         Folder = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(Folder);
         Directory.SetCurrentDirectory(Folder);
