@@ -64,8 +64,8 @@ public partial class PlayerHost
         return toggle != null ? "clicked, " + (toggle.isOn ? "on" : "off") : "clicked";
     }
 
-    // The mouse moves onto a 3-D object and a button goes down, is held, and comes up.
-    string Press(GameObject go, int button, int frames, string done)
+    // The mouse moves onto a 3-D object and a button goes down, is held (dragged on over `then`), and comes up.
+    string Press(GameObject go, int button, int frames, string done, List<GameObject> then = null)
     {
         if (IsUi(go))
         {
@@ -81,14 +81,21 @@ public partial class PlayerHost
         }
         var cam = Camera.main;
         if (cam == null) return "no camera";
-        Vector3 p = cam.WorldToScreenPoint(Centre(go));
-        if (p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) return "not on screen";
+        var path = new List<GameObject> { go };
+        if (then != null) path.AddRange(then);
+        var points = path.Select(g => cam.WorldToScreenPoint(Centre(g))).ToList();
+        if (points.Any(p => p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height)) return "not on screen";
         SelectFor(null);
-        Hover(go);
-        Input.SetMousePosition(new Vector3(p.x, p.y, 0));
-        Hold(button, frames);
+        for (int i = 0; i < path.Count; i++)
+        {
+            Hover(path[i]);
+            Input.SetMousePosition(new Vector3(points[i].x, points[i].y, 0));
+            Input.SetMouseButton(button, true);
+            Frames(frames);
+        }
+        Input.SetMouseButton(button, false);
         Frame();
-        return done + " at " + Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y);
+        return done + " at " + string.Join(" ", points.Select(p => Mathf.RoundToInt(p.x) + "," + Mathf.RoundToInt(p.y)));
     }
 
     static Vector3 Centre(GameObject go)
@@ -107,13 +114,16 @@ public partial class PlayerHost
         Input.SetMouseButton(button, false);
     }
 
+    // More PATHs after SECONDS: the held button is dragged over each in turn.
     string Mouse(GameObject go, List<string> rest)
     {
-        if (rest.Count < 1 || rest.Count > 2 || !int.TryParse(rest[0], out int button) || button < 0 || button > 2)
-            return "expects BUTTON (0, 1 or 2) [SECONDS]";
-        if (rest.Count == 2 && !float.TryParse(rest[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _)) return "expects SECONDS";
-        int frames = rest.Count == 2 ? FramesFor(rest[1]) : 1;
-        return Press(go, button, frames, "held button " + button + (rest.Count == 2 ? " for " + rest[1] + " s" : ""));
+        if (rest.Count < 1 || !int.TryParse(rest[0], out int button) || button < 0 || button > 2)
+            return "expects BUTTON (0, 1 or 2) [SECONDS [PATH...]]";
+        if (rest.Count >= 2 && !float.TryParse(rest[1], NumberStyles.Float, CultureInfo.InvariantCulture, out _)) return "expects SECONDS";
+        var then = rest.Skip(2).Select(Find).ToList();
+        if (then.Any(g => g == null || !g.activeInHierarchy)) return "a PATH to drag over is not active";
+        int frames = rest.Count >= 2 ? FramesFor(rest[1]) : 1;
+        return Press(go, button, frames, "held button " + button + (rest.Count >= 2 ? " for " + rest[1] + " s" : ""), then);
     }
 
     string Key(List<string> w)
@@ -181,13 +191,16 @@ public partial class PlayerHost
             .SelectMany(c => c.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == name).Select(m => (c, m)))
             .ToList();
         if (candidates.Count == 0) return "no component has a public method " + name;
-        foreach (var (c, m) in candidates.Where(x => x.m.GetParameters().Length == args.Count)
+        // Parameters left out take their default values.
+        foreach (var (c, m) in candidates.Where(x => x.m.GetParameters().Length >= args.Count && x.m.GetParameters().Count(p => !p.IsOptional) <= args.Count)
                      .OrderBy(x => x.m.GetParameters().Count(p => p.ParameterType == typeof(string))))
         {
             var ps = m.GetParameters();
             var values = new object[ps.Length];
             bool ok = true;
-            for (int i = 0; i < ps.Length && ok; i++) ok = Convert(args[i], ps[i].ParameterType, out values[i]);
+            for (int i = 0; i < ps.Length && ok; i++)
+                if (i < args.Count) ok = Convert(args[i], ps[i].ParameterType, out values[i]);
+                else values[i] = ps[i].DefaultValue;
             if (!ok) continue;
             SelectFor(go);
             object result;

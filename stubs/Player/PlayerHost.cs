@@ -183,18 +183,22 @@ public partial class PlayerHost
     {
         string[] names = path.Trim('/').Split('/');
         var roots = PlayerLoop.SceneRoots().Where(g => g != null).ToList();
-        var start = Pick(roots.Where(g => g.name == names[0]));
+        var start = Pick(roots, names[0]);
         if (start == null && !path.StartsWith("/"))
-            start = Pick(roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject).Where(g => g.name == names[0]));
+            start = Pick(roots.SelectMany(r => r.GetComponentsInChildren<Transform>(true)).Select(t => t.gameObject), names[0]);
         var cur = start;
         for (int i = 1; i < names.Length && cur != null; i++)
-            cur = Pick(Children(cur).Where(g => g.name == names[i]));
+            cur = Pick(Children(cur), names[i]);
         return cur;
     }
 
-    static GameObject Pick(IEnumerable<GameObject> found)
+    // "NAME#N" is the Nth object of that name (from 1), for the copies a script makes.
+    static GameObject Pick(IEnumerable<GameObject> all, string name)
     {
-        var list = found.ToList();
+        int hash = name.LastIndexOf('#'), n = 0;
+        if (hash > 0 && int.TryParse(name.Substring(hash + 1), out n)) name = name.Substring(0, hash);
+        var list = all.Where(g => g.name == name).ToList();
+        if (n > 0) return list.ElementAtOrDefault(n - 1);
         return list.FirstOrDefault(g => g.activeInHierarchy) ?? list.FirstOrDefault();
     }
 

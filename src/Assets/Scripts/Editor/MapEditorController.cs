@@ -333,7 +333,7 @@ public class MapEditorController : MonoBehaviour
 			{
 				platform_array.AddField( platform.transform.position.x + "," + platform.transform.position.z, platform.platformState.ToString()+( platform.isLeaderSpawn ? "\t1" : "") );
 
-				if( platform.platformState == PlatformState.B )
+				if( platform.platformState == PlatformState.P1B )
 				{
 					hasPlayer1 = true;
 					if( platform.isLeaderSpawn )
@@ -977,11 +977,11 @@ public class MapEditorController : MonoBehaviour
 		{
 			if( www.downloadHandler.text.StartsWith( "done" ) )
 			{
-				shareCompleted.GetComponentInChildren<InputField>().text = www.downloadHandler.text.Substring( 5 ).ToUpper();
+				shareCompleted.GetComponentInChildren<InputField>( true ).text = www.downloadHandler.text.Substring( 5 ).ToUpper();
 			}
 			else
 			{
-				shareCompleted.GetComponentInChildren<InputField>().text = www.downloadHandler.text;
+				shareCompleted.GetComponentInChildren<InputField>( true ).text = www.downloadHandler.text;
 			}
 		}
 
