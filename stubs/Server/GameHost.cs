@@ -117,7 +117,8 @@ namespace ServerStandIn
                 server.Record("game", port, reconnect ? "reconnect" : "join", join, null, Who + " <- " + (reconnect ? "reconnect " : "join ") + Server.Show(string.Join(" | ", join)));
                 if (!reconnect)
                 {
-                    string refusal = passwordHash != null && (join.Length < 3 || !join[2].Equals(passwordHash, StringComparison.OrdinalIgnoreCase))
+                    // The host who asked the master server for the game needs no password.
+                    string refusal = passwordHash != null && !(fromMaster && !played) && (join.Length < 3 || !join[2].Equals(passwordHash, StringComparison.OrdinalIgnoreCase))
                         ? (join.Length < 3 ? "this server needs a password" : "wrong password")
                         : Players >= 4 ? "the server is full" : null;
                     string[] lines = null;
@@ -165,7 +166,7 @@ namespace ServerStandIn
             return sb.ToString();
         }
 
-        // Script lines: "command<TAB>param..." sends a packet, "expect COMMAND" waits for one, "wait SECONDS" pauses.
+        // Script lines: "command<TAB>param..." sends a packet, "expect COMMAND" waits for one, "wait SECONDS" pauses, "drop" breaks the connection.
         void Play(Conn c, string[] lines)
         {
             var received = c.received;
@@ -195,6 +196,12 @@ namespace ServerStandIn
                 {
                     Thread.Sleep(TimeSpan.FromSeconds(double.Parse(line.Substring(5).Trim(), System.Globalization.CultureInfo.InvariantCulture)));
                     continue;
+                }
+                if (line == "drop")
+                {
+                    c.s.LingerState = new LingerOption(true, 0); // a reset: the client's next send fails
+                    c.s.Close();
+                    return;
                 }
                 var f = line.Split('\t');
                 var parameters = f.Skip(1).Select(Unescape).ToArray();

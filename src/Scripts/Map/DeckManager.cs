@@ -196,6 +196,7 @@ public class DeckManager : MonoBehaviour
 
     private bool did_changes = false;
     private bool did_save = false;
+    private int shownDeckIndex = 0;
     public void showSelectedDeck(bool loadfromdeck)
     {
         StartCoroutine(showSelectedDeck_Async(loadfromdeck));
@@ -205,6 +206,10 @@ public class DeckManager : MonoBehaviour
     {
         if (loadfromdeck && did_changes)
         {
+            //The changes belong to the deck shown until now
+            int chosenDeckIndex = selectedDeckIndex;
+            selectedDeckIndex = shownDeckIndex;
+            did_save = false;
             showSavePanel();
 
             while(did_changes)
@@ -225,6 +230,7 @@ public class DeckManager : MonoBehaviour
                 }
                 yield return new WaitForEndOfFrame();
             }
+            selectedDeckIndex = chosenDeckIndex;
         }
 
 
@@ -241,6 +247,7 @@ public class DeckManager : MonoBehaviour
         {
             if (loadfromdeck)
             {
+                shownDeckIndex = selectedDeckIndex;
                 currentDeckCards.Clear();
                 foreach (Deck.DeckCard card_of_current in selectedDeck.cards)
                 {
@@ -413,7 +420,7 @@ public class DeckManager : MonoBehaviour
     {
         renamePanel.gameObject.SetActive(false);
 
-        selectedDeck.deck_name = renamePanel.GetComponentInChildren<InputField>().text;
+        selectedDeck.deck_name = renamePanel.GetComponentInChildren<InputField>(true).text;
         updateDeckComboBox();
     }
 
@@ -465,6 +472,8 @@ public class DeckManager : MonoBehaviour
         if (www.downloadHandler.text == "done")
         {
             did_changes = false;
+            //The deck now holds what was saved
+            selectedDeck.cards = savedeck.cards.ConvertAll(c => new Deck.DeckCard { card_id = c.card_id, card_amount = c.card_amount });
         }
         else
         {

@@ -211,7 +211,7 @@ public class MainMenuController : MonoBehaviour
         foreach (Transform child in serverlistPanel)
         {
             GameObject go = child.gameObject;
-            ServerEntry se = go.gameObject.GetComponentInChildren<ServerEntry>();
+            ServerEntry se = go.gameObject.GetComponentInChildren<ServerEntry>(true);
             go.gameObject.SetActive(se.filter_string.ToLower().Contains(multiplayerServerFilter.text.ToLower()));
         }
     }

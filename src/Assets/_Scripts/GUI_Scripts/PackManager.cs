@@ -261,7 +261,7 @@ public class PackManager : MonoBehaviour
                         Deck.DeckCard card = new Deck.DeckCard();
                         card.card_id = id;
                         card.card_amount = 0;
-                        go.GetComponentInChildren<CardObjectInPackMenu>().updateElement(card);
+                        go.GetComponentInChildren<CardObjectInPackMenu>(true).updateElement(card);
 
                         reavealPanel.gameObject.SetActive(true);
                     }
