@@ -35,6 +35,33 @@ public class ClientController : MonoBehaviour
         current = this;
     }
 
+    //Clicks on the units and markers of the board
+    void Update()
+    {
+        if (!TouchHelper.isNormalClick || TouchHelper.isOverMenuItem || Camera.main == null)
+            return;
+
+        RaycastHit info;
+        if (Physics.Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out info))
+        {
+            AnglePointer anglePointer = info.collider.GetComponent<AnglePointer>();
+            if (anglePointer != null)
+                anglePointer.OnClick();
+
+            TargetPointer targetPointer = info.collider.GetComponent<TargetPointer>();
+            if (targetPointer != null)
+                targetPointer.OnClick();
+
+            AttackMarker attackMarker = info.collider.GetComponent<AttackMarker>();
+            if (attackMarker != null)
+                attackMarker.OnClick();
+
+            PlayerUnit unit = info.collider.GetComponent<PlayerUnit>();
+            if (unit != null)
+                unit.OnClick();
+        }
+    }
+
     public static bool isMyTurn
     {
         get

@@ -70,6 +70,21 @@ public class GameMenuController : MonoBehaviour
         }
     }
 
+    void Start()
+    {
+        //Packets are read once their scene is there
+        if (NetworkController.current.gamesocket != null)
+        {
+            NetworkController.current.gamesocket.stream.BeginRead(new byte[TcpSocket.transmission_bits], 0, 0, new System.AsyncCallback(NetworkController.current.OnPacketReceive), null);
+        }
+
+        //One entry per map file, drawing its preview when first shown
+        for (int i = 0; i < maps.Length; i++)
+        {
+            Instantiate(Objects.current.mapEntry_object, Objects.current.mapEntry_parent).GetComponent<MapEntry>().index = i + 1;
+        }
+    }
+
     public void updateEnergyDisplay()
     {
         energyBar.setPercentage(ClientController.current.summon_energy, ClientController.current.summon_energy_max);
@@ -98,7 +113,7 @@ public class GameMenuController : MonoBehaviour
             if (info != null)
             {
                 playerList[i].color = MapManager.current.team_colors[i];
-                playerList[i].GetComponentInChildren<Text>().text = info.text.text;
+                playerList[i].GetComponentInChildren<Text>(true).text = info.text.text;
             }
         }
         orderPlayerOrderPanel();

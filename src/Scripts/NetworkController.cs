@@ -244,14 +244,23 @@ public class NetworkController : MonoBehaviour {
 
 	public void OnPacketReceive(IAsyncResult ar)
 	{
-		if (gamesocket.stream.CanRead)
+		try
 		{
-			Packet[] packets = gamesocket.Receive();
-			UnityMainThreadDispatcher.Instance().Enqueue(() => {
-				OnPacketReceive(packets);
-			});
+			if (!gamesocket.IsConnected)
+				return;
+			if (gamesocket.stream.CanRead)
+			{
+				Packet[] packets = gamesocket.Receive();
+				UnityMainThreadDispatcher.Instance().Enqueue(() => {
+					OnPacketReceive(packets);
+				});
+			}
+			gamesocket.stream.BeginRead(new byte[TcpSocket.transmission_bits], 0, 0, new AsyncCallback(OnPacketReceive), null);
 		}
-		gamesocket.stream.BeginRead(new byte[TcpSocket.transmission_bits], 0, 0, new AsyncCallback(OnPacketReceive), null);
+		catch
+		{
+			//The socket was closed (left, reconnected, game over): this read ends
+		}
 	}
 
 	public static Vector2 parseVector2(string str)

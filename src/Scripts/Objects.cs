@@ -16,6 +16,7 @@ public class Objects : MonoBehaviour
     public GameObject deckEntry_object;
     public Transform deckEntry_parent;
 
+    public GameObject mapEntry_object;
     public Transform mapEntry_parent;
 
     void Awake()

@@ -269,6 +269,9 @@ namespace ServerStandIn
                             foreach (int c in got) user.cards[c] = (user.cards.TryGetValue(c, out int n) ? n : 0) + 1;
                             return (200, string.Join("\t", got));
                         }
+                    case "ais.php":
+                        // The computer players one may add: the heroes.
+                        return (200, string.Join("\n", cards.Where(c => c.Get("type").Equals("HERO", StringComparison.OrdinalIgnoreCase)).Select(c => c.name)));
                     case "singleplayer.php":
                         return (200, user.progress);
                     case "sharemap.php":

@@ -12,6 +12,11 @@ public class MapEntry : MonoBehaviour
 
     public int index;
 
+    void Start()
+    {
+        LoadMapPreview();
+    }
+
     public void LoadMapPreview()
     {
         StartCoroutine(LoadMapPreview_IE());

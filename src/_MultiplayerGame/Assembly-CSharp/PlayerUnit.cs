@@ -118,6 +118,25 @@ public class PlayerUnit : MonoBehaviour
         moveableMarker.SetActive(visible);
     }
 
+    //Selects my unit on my turn: its movement in a plan phase, its targets in the attack phase
+    public void OnClick()
+    {
+        if (!isMine() || !ClientController.isMyTurn)
+            return;
+
+        Phases phase = GameMenuController.current.currentPlayerPhase;
+        if (phase == Phases.PLAN_PHASE_1 || phase == Phases.PLAN_PHASE_2)
+        {
+            ClientController.current.unit_pos = position;
+            AngleCircle.showForSelectedUnit();
+        }
+        else if (phase == Phases.ATTACK_PHASE)
+        {
+            ClientController.current.unit_pos = position;
+            AngleCircle.showAttackForSelectedUnit();
+        }
+    }
+
     void OnMouseOver()
     {
         TriggerOnMouseOver();

@@ -136,7 +136,7 @@ public class TcpSocket
             if(e is SocketException || e is IOException)
             {
                 NetworkController.current.ReconnectWithSessionKey();
-                writeLine(packet.ToString());
+                NetworkController.current.gamesocket.writeLine(packet.ToString());
             }
         }
     }

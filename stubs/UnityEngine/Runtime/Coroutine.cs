@@ -72,6 +72,7 @@ namespace UnityEngine
                 bool more;
                 try { more = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); Stop(); return; }
+                if (done) return; // the routine stopped itself (StopAllCoroutines)
                 if (!more) { stack.Pop(); continue; }
                 var y = top.Current;
                 if (y is IEnumerator inner) { stack.Push(inner); continue; }
