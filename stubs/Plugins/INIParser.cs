@@ -43,10 +43,8 @@ public class INIParser
         return data.Sections[section];
     }
 
-    public bool IsKeyExists(string section, string key) => Keys(section, false)?.ContainsKey(key) == true;
-
     public string ReadValue(string section, string key, string defaultValue) =>
-        IsKeyExists(section, key) ? Keys(section, false)[key] : defaultValue;
+        Keys(section, false)?.ContainsKey(key) == true ? Keys(section, false)[key] : defaultValue;
 
     public int ReadValue(string section, string key, int defaultValue) =>
         int.TryParse(ReadValue(section, key, null), NumberStyles.Integer, CultureInfo.InvariantCulture, out int v) ? v : defaultValue;

@@ -16,7 +16,7 @@ public class JSONObject
     public double n;
     public bool b;
 
-    public JSONObject()
+    JSONObject()
     {
     }
 
@@ -42,9 +42,6 @@ public class JSONObject
         catch (Exception)
         {
             type = Type.NULL;
-            list = null;
-            keys = null;
-            str = null;
         }
     }
 
@@ -104,23 +101,11 @@ public class JSONObject
     public void AddField(string name, int val) => AddField(name, new JSONObject { type = Type.NUMBER, n = val });
     public void AddField(string name, float val) =>
         AddField(name, new JSONObject { type = Type.NUMBER, n = double.Parse(val.ToString("R", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture) });
-    public void AddField(string name, bool val) => AddField(name, new JSONObject { type = Type.BOOL, b = val });
 
+    // Added to a (new, empty) ARRAY, a named field makes it an OBJECT.
     public void AddField(string name, JSONObject obj)
     {
-        if (obj == null)
-            return;
-        if (type != Type.OBJECT)
-        {
-            list ??= new List<JSONObject>();
-            keys ??= new List<string>();
-            if (type != Type.ARRAY)
-                list.Clear();
-            keys.Clear();
-            for (int i = 0; i < list.Count; i++)
-                keys.Add(i.ToString(CultureInfo.InvariantCulture));
-            type = Type.OBJECT;
-        }
+        type = Type.OBJECT;
         keys.Add(name);
         list.Add(obj);
     }
@@ -186,6 +171,4 @@ public class JSONObject
         }
         sb.Append('"');
     }
-
-    public override string ToString() => Print();
 }

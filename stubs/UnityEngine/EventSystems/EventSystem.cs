@@ -25,26 +25,21 @@ namespace UnityEngine.EventSystems
                 }
                 return s_Current;
             }
-            set { s_Current = value; }
         }
 
         public GameObject currentSelectedGameObject => m_CurrentSelected;
 
-        public bool alreadySelecting => m_Selecting;
+        public bool IsPointerOverGameObject() => pointerOverObject != null && pointerOverObject.activeInHierarchy;
 
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-
-        public bool IsPointerOverGameObject(int pointerId) => pointerOverObject != null && pointerOverObject.activeInHierarchy;
-
-        public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
-
-        public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
+        // Selecting again while a selection change is under way (from an OnSelect/OnDeselect) does nothing.
+        public void SetSelectedGameObject(GameObject selected)
         {
             if (m_Selecting || selected == m_CurrentSelected)
                 return;
             m_Selecting = true;
             try
             {
+                var pointer = new BaseEventData(this);
                 GameObject old = m_CurrentSelected;
                 m_CurrentSelected = selected;
                 if (old != null)

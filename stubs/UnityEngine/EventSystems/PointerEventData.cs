@@ -3,15 +3,7 @@ namespace UnityEngine.EventSystems
 {
     public partial class BaseEventData
     {
-        readonly EventSystem m_EventSystem;
-
-        public BaseEventData(EventSystem eventSystem) { m_EventSystem = eventSystem; }
-
-        public GameObject selectedObject
-        {
-            get => m_EventSystem?.currentSelectedGameObject;
-            set => m_EventSystem?.SetSelectedGameObject(value, this);
-        }
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public partial class PointerEventData : BaseEventData
@@ -21,7 +13,5 @@ namespace UnityEngine.EventSystems
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public InputButton button;
-        public Vector2 position;
-        public int pointerId = -1;
     }
 }

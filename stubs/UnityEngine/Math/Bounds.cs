@@ -6,15 +6,15 @@ namespace UnityEngine
         public Vector3 center, extents;
         public Bounds(Vector3 center, Vector3 size) { this.center = center; extents = size * 0.5f; }
 
-        public Vector3 size { get => extents * 2; set => extents = value * 0.5f; }
-        public Vector3 min { get => center - extents; set => SetMinMax(value, max); }
-        public Vector3 max { get => center + extents; set => SetMinMax(min, value); }
+        public Vector3 size => extents * 2;
+        public Vector3 min => center - extents;
+        public Vector3 max => center + extents;
 
-        public void SetMinMax(Vector3 min, Vector3 max) { extents = (max - min) * 0.5f; center = min + extents; }
-        public void Encapsulate(Vector3 p) => SetMinMax(Vector3.Min(min, p), Vector3.Max(max, p));
-        public void Encapsulate(Bounds b) { Encapsulate(b.min); Encapsulate(b.max); }
-        public bool Contains(Vector3 p) =>
-            p.x >= min.x && p.x <= max.x && p.y >= min.y && p.y <= max.y && p.z >= min.z && p.z <= max.z;
+        public void Encapsulate(Vector3 p)
+        {
+            Vector3 lo = Vector3.Min(min, p), hi = Vector3.Max(max, p);
+            extents = (hi - lo) * 0.5f; center = lo + extents;
+        }
         public override string ToString() => "Center: " + center + ", Extents: " + extents;
     }
 }

@@ -1,24 +1,16 @@
-// Stand-in for Unity's download and upload handlers: the bytes received (as text, or decoded to a texture) and sent.
-using System;
+// Stand-in for Unity's download handlers: the bytes received, as text or decoded to a texture.
 using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public partial class DownloadHandler : IDisposable
+    public partial class DownloadHandler
     {
         volatile byte[] m_Data;
 
-        public bool isDone => m_Data != null;
         public byte[] data => m_Data;
         public string text => m_Data == null ? "" : Encoding.UTF8.GetString(m_Data);
 
-        protected internal virtual void ReceiveData(byte[] received) => m_Data = received;
-
-        public virtual void Dispose() { }
-    }
-
-    public sealed partial class DownloadHandlerBuffer : DownloadHandler
-    {
+        internal void ReceiveData(byte[] received) => m_Data = received;
     }
 
     public sealed partial class DownloadHandlerTexture : DownloadHandler
@@ -39,20 +31,5 @@ namespace UnityEngine.Networking
                 return m_Texture;
             }
         }
-
-        public static Texture2D GetContent(UnityWebRequest www) => ((DownloadHandlerTexture)www.downloadHandler).texture;
-    }
-
-    public partial class UploadHandler : IDisposable
-    {
-        public byte[] data { get; protected set; }
-        public string contentType { get; set; }
-
-        public virtual void Dispose() { }
-    }
-
-    public sealed partial class UploadHandlerRaw : UploadHandler
-    {
-        public UploadHandlerRaw(byte[] data) { this.data = data; }
     }
 }

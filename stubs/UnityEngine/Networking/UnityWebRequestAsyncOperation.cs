@@ -3,12 +3,10 @@ namespace UnityEngine.Networking
 {
     public partial class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
+        readonly UnityWebRequest m_Request;
 
-        public UnityWebRequest webRequest { get; }
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { m_Request = request; }
 
-        public override bool isDone => webRequest.isDone;
-
-        public override float progress => webRequest.isDone ? 1f : 0f;
+        public override bool isDone => m_Request.isDone;
     }
 }

@@ -3,6 +3,6 @@ namespace UnityEngine.Networking
 {
     public static partial class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(), null);
+        public static UnityWebRequest GetTexture(string uri) => new UnityWebRequest(uri, new DownloadHandlerTexture(), null);
     }
 }

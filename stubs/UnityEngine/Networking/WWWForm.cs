@@ -1,5 +1,4 @@
 // Stand-in for Unity's WWWForm: fields posted as application/x-www-form-urlencoded.
-using System.Collections.Generic;
 using System.Net;
 using System.Text;
 
@@ -7,27 +6,15 @@ namespace UnityEngine
 {
     public partial class WWWForm
     {
-        readonly List<KeyValuePair<string, string>> m_Fields = new List<KeyValuePair<string, string>>();
+        readonly StringBuilder m_Fields = new StringBuilder();
 
-        public void AddField(string fieldName, string value) => m_Fields.Add(new KeyValuePair<string, string>(fieldName, value ?? ""));
-
-        public void AddField(string fieldName, int i) => AddField(fieldName, i.ToString());
-
-        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", "application/x-www-form-urlencoded" } };
-
-        public byte[] data
+        public void AddField(string fieldName, string value)
         {
-            get
-            {
-                var sb = new StringBuilder();
-                foreach (var f in m_Fields)
-                {
-                    if (sb.Length > 0)
-                        sb.Append('&');
-                    sb.Append(WebUtility.UrlEncode(f.Key)).Append('=').Append(WebUtility.UrlEncode(f.Value));
-                }
-                return Encoding.UTF8.GetBytes(sb.ToString());
-            }
+            if (m_Fields.Length > 0)
+                m_Fields.Append('&');
+            m_Fields.Append(WebUtility.UrlEncode(fieldName)).Append('=').Append(WebUtility.UrlEncode(value ?? ""));
         }
+
+        public byte[] data => Encoding.UTF8.GetBytes(m_Fields.ToString());
     }
 }

@@ -6,19 +6,11 @@ namespace UnityEngine
     public partial class Collider : Component
     {
         public bool enabled = true;
-        public bool isTrigger;
 
-        public bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance)
+        // The distance along the ray to where it enters the collider (l2w: the object's local-to-world matrix).
+        internal virtual bool Intersect(Ray ray, Matrix4x4 l2w, out float distance)
         {
-            hitInfo = default;
-            if (!enabled || !Intersect(ray, WorldMatrix.Of(transform), out float dist, out Vector3 normal) || dist > maxDistance) return false;
-            hitInfo = new RaycastHit { point = ray.GetPoint(dist), normal = normal, distance = dist, collider = this };
-            return true;
-        }
-
-        internal virtual bool Intersect(Ray ray, Matrix4x4 l2w, out float distance, out Vector3 normal)
-        {
-            distance = 0; normal = Vector3.zero;
+            distance = 0;
             return false;
         }
 
@@ -37,6 +29,7 @@ namespace UnityEngine
         public Vector3 center { get { Fit(); return _center; } set { Fit(); _center = value; } }
         public Vector3 size { get { Fit(); return _size; } set { Fit(); _size = value; } }
 
+        // Unsized, a box fits the object's mesh.
         void Fit()
         {
             if (sized) return;
@@ -45,14 +38,13 @@ namespace UnityEngine
             if (mesh != null && mesh.vertexCount > 0) { var b = mesh.bounds; _center = b.center; _size = b.size; }
         }
 
-        internal override bool Intersect(Ray ray, Matrix4x4 l2w, out float distance, out Vector3 normal)
+        internal override bool Intersect(Ray ray, Matrix4x4 l2w, out float distance)
         {
-            distance = 0; normal = Vector3.zero;
+            distance = 0;
             var w2l = l2w.inverse;
             Vector3 o = w2l.MultiplyPoint3x4(ray.origin), d = w2l.MultiplyVector(ray.direction);
             Vector3 min = center - size * 0.5f, max = center + size * 0.5f;
             float tmin = float.NegativeInfinity, tmax = float.PositiveInfinity;
-            int axis = -1; float sign = 0;
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(d[i]) < 1e-12f)
@@ -61,17 +53,12 @@ namespace UnityEngine
                     continue;
                 }
                 float t1 = (min[i] - o[i]) / d[i], t2 = (max[i] - o[i]) / d[i];
-                float s = -1;
-                if (t1 > t2) { var t = t1; t1 = t2; t2 = t; s = 1; }
-                if (t1 > tmin) { tmin = t1; axis = i; sign = s; }
-                if (t2 < tmax) tmax = t2;
+                tmin = Math.Max(tmin, Math.Min(t1, t2));
+                tmax = Math.Min(tmax, Math.Max(t1, t2));
                 if (tmin > tmax) return false;
             }
-            if (tmax < 0 || axis < 0 || tmin < 0) return false;
-            var n = Vector3.zero; n[axis] = sign;
-            var world = l2w.MultiplyPoint3x4(o + d * tmin);
-            distance = (world - ray.origin).magnitude;
-            normal = w2l.transpose.MultiplyVector(n).normalized;
+            if (tmin < 0) return false;
+            distance = (l2w.MultiplyPoint3x4(o + d * tmin) - ray.origin).magnitude;
             return true;
         }
     }
@@ -81,18 +68,14 @@ namespace UnityEngine
         public Vector3 center;
         public float radius = 0.5f;
 
-        internal override bool Intersect(Ray ray, Matrix4x4 l2w, out float distance, out Vector3 normal)
+        internal override bool Intersect(Ray ray, Matrix4x4 l2w, out float distance)
         {
-            distance = 0; normal = Vector3.zero;
             var s = l2w.lossyScale;
-            Vector3 c = l2w.MultiplyPoint3x4(center), oc = ray.origin - c;
+            Vector3 oc = ray.origin - l2w.MultiplyPoint3x4(center);
             float r = radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
             float b = Vector3.Dot(oc, ray.direction), disc = b * b - (oc.sqrMagnitude - r * r);
-            if (disc < 0 || oc.sqrMagnitude < r * r) return false;
-            distance = -b - (float)Math.Sqrt(disc);
-            if (distance < 0) return false;
-            normal = (ray.GetPoint(distance) - c).normalized;
-            return true;
+            distance = disc < 0 || oc.sqrMagnitude < r * r ? -1 : -b - (float)Math.Sqrt(disc);
+            return distance >= 0;
         }
     }
 
@@ -100,11 +83,11 @@ namespace UnityEngine
     {
         Mesh mesh;
         public Mesh sharedMesh { get => mesh != null ? mesh : MeshOf(gameObject); set => mesh = value; }
-        public bool convex;
 
-        internal override bool Intersect(Ray ray, Matrix4x4 l2w, out float distance, out Vector3 normal)
+        // Moller-Trumbore against each front-facing triangle.
+        internal override bool Intersect(Ray ray, Matrix4x4 l2w, out float distance)
         {
-            distance = float.PositiveInfinity; normal = Vector3.zero;
+            distance = float.PositiveInfinity;
             var m = sharedMesh;
             if (m == null) return false;
             var v = m.verts; var tris = m.tris;
@@ -124,20 +107,9 @@ namespace UnityEngine
                 float vv = Vector3.Dot(ray.direction, q) * inv;
                 if (vv < 0 || u + vv > 1) continue;
                 float t = Vector3.Dot(e2, q) * inv;
-                if (t < 0 || t >= distance) continue;
-                distance = t;
-                normal = Vector3.Cross(e1, e2).normalized;
+                if (t >= 0 && t < distance) distance = t;
             }
             return !float.IsPositiveInfinity(distance);
-        }
-    }
-
-    static class WorldMatrix
-    {
-        internal static Matrix4x4 Of(Transform t)
-        {
-            var m = Matrix4x4.TRS(t.localPosition, t.localRotation, t.localScale);
-            return t.parent != null ? Of(t.parent) * m : m;
         }
     }
 }

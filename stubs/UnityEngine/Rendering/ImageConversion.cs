@@ -7,17 +7,16 @@ namespace UnityEngine
 {
     public static partial class ImageConversion
     {
-        public static bool LoadImage(this Texture2D tex, byte[] data, bool markNonReadable)
+        public static bool LoadImage(this Texture2D tex, byte[] data)
         {
             if (data == null || data.Length == 0) return false;
             ImageResult img;
             try { img = ImageResult.FromMemory(data, StbImageSharp.ColorComponents.RedGreenBlueAlpha); }
             catch { return false; }
             if (img == null || img.Data == null) return false;
-            tex.SetRgba(img.Data, img.Width, img.Height, true);
+            tex.SetRgba(img.Data, img.Width, img.Height);
             return true;
         }
-        public static bool LoadImage(this Texture2D tex, byte[] data) => LoadImage(tex, data, false);
 
         public static byte[] EncodeToPNG(this Texture2D tex)
         {

@@ -1,14 +1,11 @@
 // Stand-in for Unity's Application, Debug and Random: quit and URLs go to the player loop, log lines to PlayerLoop.log.
 using System;
-using System.IO;
 
 namespace UnityEngine
 {
     public static partial class Application
     {
-        public static string version { get; set; } = "1.0";
-        public static string dataPath => Directory.GetCurrentDirectory();
-        public static string persistentDataPath => Directory.GetCurrentDirectory();
+        public static string version => "1.0";
         public static void Quit() => PlayerLoop.quitRequested = true;
         public static void OpenURL(string url) => PlayerLoop.log?.Invoke("Open URL: " + url);
     }
@@ -32,8 +29,6 @@ namespace UnityEngine
         static System.Random rng = new System.Random();
 
         public static void InitState(int seed) => rng = new System.Random(seed);
-        public static float value => (float)rng.NextDouble();
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
-        public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
     }
 }

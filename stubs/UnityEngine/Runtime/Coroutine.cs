@@ -17,35 +17,24 @@ namespace UnityEngine
 
     public sealed partial class WaitForFixedUpdate : YieldInstruction { }
 
-    public abstract partial class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
     public partial class AsyncOperation : YieldInstruction
     {
         internal bool done;
         public virtual bool isDone => done;
-        public virtual float progress => isDone ? 1f : 0f;
     }
 
     public sealed partial class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour owner;
-        internal readonly IEnumerator routine;
-        internal readonly string method;
         readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal bool done;
         object wait;
         int frame, tick;
         float until;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string method)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            this.owner = owner; this.routine = routine; this.method = method;
+            this.owner = owner;
             stack.Push(routine);
         }
 

@@ -1,30 +1,23 @@
-// Stand-in for Unity's GameObject: name, layer, tag, active flags, components, Find, CreatePrimitive and SendMessage.
+// Stand-in for Unity's GameObject: name, layer, tag, active flags, components, Find and CreatePrimitive.
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 
 namespace UnityEngine
 {
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-    public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+    public enum PrimitiveType { Cube }
 
     public sealed partial class GameObject : Object
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal bool prefab, dontDestroy;
-        [NonSerialized] internal bool activeSelfFlag = true;
         readonly RectTransform rectTransform;
 
         public int layer;
         public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
-        public GameObject(string name) : this(name, !PlayerLoop.makingPrefab) { }
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (var t in components) AddComponent(t);
-        }
+        public GameObject(string name) : this(name, true) { }
 
         internal GameObject(string name, bool inScene)
         {
@@ -40,7 +33,7 @@ namespace UnityEngine
             try
             {
                 var c = (Component)Activator.CreateInstance(type, true);
-                if (!components.Contains(c)) components.Add(c);
+                components.Add(c);
                 return c;
             }
             finally { Component.constructing = prev; }
@@ -48,14 +41,14 @@ namespace UnityEngine
 
         public GameObject gameObject => this;
         public Transform transform => rectTransform;
-        public bool activeSelf { get => activeSelfFlag; internal set => activeSelfFlag = value; }
-        public bool activeInHierarchy => activeSelfFlag && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy);
+        public bool activeSelf { get; internal set; } = true;
+        public bool activeInHierarchy => activeSelf && (transform.parentT == null || transform.parentT.gameObject.activeInHierarchy);
         public bool CompareTag(string tag) => this.tag == tag;
 
         public void SetActive(bool value)
         {
-            if (activeSelfFlag == value) return;
-            activeSelfFlag = value;
+            if (activeSelf == value) return;
+            activeSelf = value;
             PlayerLoop.Refresh(this);
         }
 
@@ -65,8 +58,7 @@ namespace UnityEngine
         {
             if (typeof(Transform).IsAssignableFrom(type)) return transform;
             foreach (RequireComponent rc in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var req in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(rc.m_Type0) == null) AddComponent(rc.m_Type0);
             var c = Create(type);
             if (c is MonoBehaviour mb) PlayerLoop.Refresh(mb);
             return c;
@@ -74,17 +66,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => components.FirstOrDefault(c => !c.destroyed && type.IsInstanceOfType(c));
-        public Component GetComponent(string type) => components.FirstOrDefault(c => !c.destroyed && c.GetType().Name == type);
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => Below(includeInactive).SelectMany(g => g.GetComponents<T>()).FirstOrDefault();
-        public Component GetComponentInChildren(Type type, bool includeInactive = false) => Below(includeInactive).Select(g => g.GetComponent(type)).FirstOrDefault(c => c != null);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Below(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
         public T GetComponentInParent<T>() => Above().SelectMany(g => g.GetComponents<T>()).FirstOrDefault();
-        public T[] GetComponentsInParent<T>(bool includeInactive = false) => Above(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
 
-        IEnumerable<GameObject> Below(bool includeInactive)
+        internal IEnumerable<GameObject> Below(bool includeInactive)
         {
             if (destroyed || !includeInactive && !activeInHierarchy) yield break;
             yield return this;
@@ -92,10 +80,10 @@ namespace UnityEngine
                 foreach (var g in t.gameObject.Below(includeInactive)) yield return g;
         }
 
-        IEnumerable<GameObject> Above(bool includeInactive = false)
+        IEnumerable<GameObject> Above()
         {
             for (var t = transform; t != null; t = t.parentT)
-                if (includeInactive || t.gameObject.activeInHierarchy) yield return t.gameObject;
+                if (t.gameObject.activeInHierarchy) yield return t.gameObject;
         }
 
         public static GameObject Find(string name)
@@ -116,40 +104,15 @@ namespace UnityEngine
             return PlayerLoop.roots.ToArray().SelectMany(r => r.Below(false)).FirstOrDefault(g => g.name == name);
         }
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool received = false;
-            foreach (var c in components.ToArray())
-            {
-                if (!(c is MonoBehaviour) || c.destroyed) continue;
-                for (var t = c.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                {
-                    var mi = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == methodName && (m.GetParameters().Length == 0 || m.GetParameters().Length == 1 && (value == null || m.GetParameters()[0].ParameterType.IsInstanceOfType(value))));
-                    if (mi == null) continue;
-                    received = true;
-                    try { mi.Invoke(c, mi.GetParameters().Length == 0 ? null : new[] { value }); }
-                    catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-                    break;
-                }
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
         public static GameObject CreatePrimitive(PrimitiveType type)
         {
             var go = new GameObject(type.ToString());
-            var mesh = Primitives.Build(type);
+            var v = new Vector3[8];
+            for (int i = 0; i < 8; i++) v[i] = new Vector3((i & 1) - 0.5f, ((i >> 1) & 1) - 0.5f, ((i >> 2) & 1) - 0.5f);
+            var mesh = new Mesh { name = "Cube", vertices = v, triangles = new[] { 0, 2, 3, 0, 3, 1, 5, 7, 6, 5, 6, 4, 4, 6, 2, 4, 2, 0, 1, 3, 7, 1, 7, 5, 0, 1, 5, 0, 5, 4, 2, 6, 7, 2, 7, 3 } };
             go.AddComponent<MeshFilter>().sharedMesh = mesh;
             go.AddComponent<MeshRenderer>();
-            if (type == PrimitiveType.Cube) go.AddComponent<BoxCollider>();
-            else if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
-            else go.AddComponent<MeshCollider>().sharedMesh = mesh;
+            go.AddComponent<BoxCollider>();
             return go;
         }
     }

@@ -1,19 +1,15 @@
-// Stand-in for Unity's Input: mouse, keys and touches as the player sets them, with Down/Up flags for the frame after a change.
+// Stand-in for Unity's Input: mouse and keys as the player sets them, with Down/Up flags for the frame after a change; no touches.
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum TouchPhase { Began, Ended }
 
     public partial struct Touch
     {
-        public int fingerId { get; set; }
-        public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public float deltaTime { get; set; }
-        public int tapCount { get; set; }
-        public TouchPhase phase { get; set; }
+        public Vector2 position { get; }
+        public TouchPhase phase { get; }
     }
 
     public enum KeyCode
@@ -41,34 +37,29 @@ namespace UnityEngine
 
         static readonly Dictionary<int, Button> buttons = new Dictionary<int, Button>();
         static Vector3 pendingMouse, mouse;
-        static Vector2 pendingScroll, scroll;
-        static Touch[] pendingTouches = new Touch[0], current = new Touch[0];
 
         public static Vector3 mousePosition => mouse;
-        public static Vector2 mouseScrollDelta => scroll;
-        public static int touchCount => current.Length;
-        public static Touch[] touches => (Touch[])current.Clone();
-        public static Touch GetTouch(int index) => current[index];
+        // The player has no scroll wheel and no touch screen.
+        public static Vector2 mouseScrollDelta => Vector2.zero;
+        public static int touchCount => 0;
+        public static Touch[] touches => new Touch[0];
+        public static Touch GetTouch(int index) => touches[index];
         public static bool anyKey { get { lock (buttons) return buttons.Values.Any(b => b.held); } }
-        public static bool anyKeyDown { get { lock (buttons) return buttons.Values.Any(b => b.down); } }
 
         public static bool GetMouseButton(int button) => Peek((int)KeyCode.Mouse0 + button).held;
         public static bool GetMouseButtonDown(int button) => Peek((int)KeyCode.Mouse0 + button).down;
         public static bool GetMouseButtonUp(int button) => Peek((int)KeyCode.Mouse0 + button).up;
         public static bool GetKey(KeyCode key) => Peek((int)key).held;
         public static bool GetKeyDown(KeyCode key) => Peek((int)key).down;
-        public static bool GetKeyUp(KeyCode key) => Peek((int)key).up;
 
         public static void SetMousePosition(Vector3 position) { lock (buttons) pendingMouse = position; }
         public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
-        public static void SetMouseScrollDelta(Vector2 delta) { lock (buttons) pendingScroll += delta; }
-        public static void SetTouches(Touch[] touches) { lock (buttons) pendingTouches = touches ?? new Touch[0]; }
 
         public static void SetKey(KeyCode key, bool down)
         {
             lock (buttons)
             {
-                var b = Get((int)key);
+                if (!buttons.TryGetValue((int)key, out var b)) buttons[(int)key] = b = new Button();
                 if (b.set == down) return;
                 b.set = down;
                 if (down) b.pendDown = true; else b.pendUp = true;
@@ -78,20 +69,11 @@ namespace UnityEngine
         static readonly Button none = new Button();
         static Button Peek(int code) { lock (buttons) return buttons.TryGetValue(code, out var b) ? b : none; }
 
-        static Button Get(int code)
-        {
-            if (!buttons.TryGetValue(code, out var b)) buttons[code] = b = new Button();
-            return b;
-        }
-
         internal static void BeginFrame()
         {
             lock (buttons)
             {
                 mouse = pendingMouse;
-                scroll = pendingScroll;
-                pendingScroll = Vector2.zero;
-                current = pendingTouches;
                 foreach (var b in buttons.Values)
                 {
                     b.held = b.set; b.down = b.pendDown; b.up = b.pendUp;
@@ -106,8 +88,6 @@ namespace UnityEngine
             {
                 buttons.Clear();
                 pendingMouse = mouse = Vector3.zero;
-                pendingScroll = scroll = Vector2.zero;
-                pendingTouches = current = new Touch[0];
             }
         }
     }

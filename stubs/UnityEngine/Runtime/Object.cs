@@ -13,10 +13,8 @@ namespace UnityEngine
         static int lastId;
         [NonSerialized] internal int id = System.Threading.Interlocked.Increment(ref lastId);
         [NonSerialized] internal bool destroyed;
-        string _name;
 
-        public virtual string name { get => _name; set => _name = value; }
-        public int GetInstanceID() => id;
+        public virtual string name { get; set; }
         public override string ToString() => destroyed ? "null" : name + " (" + GetType().FullName + ")";
         public override int GetHashCode() => id;
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -27,7 +25,6 @@ namespace UnityEngine
             return an || bn ? an && bn : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) => !(a == b);
-        public static implicit operator bool(Object o) => !(o is null) && !o.destroyed;
 
         public static void Destroy(Object obj, float t = 0f)
         {
@@ -46,55 +43,19 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => Find(typeof(T)).Cast<T>().ToArray();
-        public static Object FindObjectOfType(Type type) => Find(type).FirstOrDefault();
-        public static Object[] FindObjectsOfType(Type type) => Find(type).ToArray();
-
-        static IEnumerable<Object> Find(Type type)
-        {
-            foreach (var root in PlayerLoop.roots.ToArray())
-                foreach (var go in Walk(root))
-                {
-                    if (type.IsInstanceOfType(go)) yield return go;
-                    foreach (var c in go.components.ToArray())
-                        if (!c.destroyed && type.IsInstanceOfType(c)) yield return c;
-                }
-        }
-
-        static IEnumerable<GameObject> Walk(GameObject go)
-        {
-            if (go.destroyed || !go.activeSelf) yield break;
-            yield return go;
-            foreach (var t in go.transform.children.ToArray())
-                foreach (var g in Walk(t.gameObject)) yield return g;
-        }
+        public static T[] FindObjectsOfType<T>() where T : Object => PlayerLoop.roots.ToArray().SelectMany(r => r.Below(false)).SelectMany(g => g.GetComponents<T>()).ToArray();
 
         // ---- Instantiate ----
-        public static Object Instantiate(Object original) => Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Transform parent) => Clone(original, parent, false, null, null);
-        public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) => Clone(original, parent, instantiateInWorldSpace, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Clone(original, null, true, position, rotation);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => Clone(original, parent, true, position, rotation);
-        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, false, null, null);
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Clone(original, parent, worldPositionStays, null, null);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, true, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Clone(original, parent, true, position, rotation);
+        public static T Instantiate<T>(T original) where T : Object => (T)Clone(original, null, null, null);
+        public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Clone(original, parent, null, null);
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Clone(original, null, position, rotation);
 
-        static Object Clone(Object original, Transform parent, bool worldStays, Vector3? pos, Quaternion? rot)
+        // The scripts instantiate only GameObjects and components.
+        static Object Clone(Object original, Transform parent, Vector3? pos, Quaternion? rot)
         {
             if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
-            var src = original as GameObject ?? (original as Component)?.gameObject;
-            if (src == null)
-            {
-                var copy = (Object)RuntimeHelpers.GetUninitializedObject(original.GetType());
-                map[original] = copy;
-                CopyFields(original, copy, map);
-                copy.id = System.Threading.Interlocked.Increment(ref lastId);
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            var src = original as GameObject ?? ((Component)original).gameObject;
             var pairs = new List<(object from, object to)>();
             var root = CopyTree(src, map, pairs);
             foreach (var (from, to) in pairs) CopyFields(from, to, map);
@@ -103,7 +64,6 @@ namespace UnityEngine
             var st = src.transform;
             if (parent == null) { rt.localPosition = st.position; rt.localRotation = st.rotation; }
             rt.Attach(parent);
-            if (parent != null && worldStays && pos == null) { rt.position = st.position; rt.rotation = st.rotation; }
             if (pos != null) { rt.position = pos.Value; rt.rotation = rot.Value; }
             PlayerLoop.Refresh(root);
             return (Object)map[original];

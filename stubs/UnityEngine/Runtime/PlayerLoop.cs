@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using UnityEngine.SceneManagement;
 
 namespace UnityEngine
 {
@@ -22,7 +21,7 @@ namespace UnityEngine
         internal static string sceneName = "";
         static string pendingScene;
         static AsyncOperation pendingOp;
-        internal static bool inFrame, building, makingPrefab;
+        internal static bool inFrame, building;
         internal static Phase phase = Phase.None;
         internal static int tick;
         static GameObject mouseOver;
@@ -34,9 +33,9 @@ namespace UnityEngine
 
         public static GameObject CreatePrefab(string name)
         {
-            makingPrefab = true;
-            try { var go = new GameObject(name); go.prefab = true; prefabs.Add(go); return go; }
-            finally { makingPrefab = false; }
+            var go = new GameObject(name, false) { prefab = true };
+            prefabs.Add(go);
+            return go;
         }
 
         public static IEnumerable<GameObject> SceneRoots() => roots.Where(g => !g.destroyed).ToArray();

@@ -8,8 +8,7 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
 
         public static void Register(string path, Object obj) => assets[path] = obj;
-        public static Object Load(string path) => assets.TryGetValue(path, out var o) && o != null ? o : null;
-        public static T Load<T>(string path) where T : Object => Load(path) as T;
+        public static T Load<T>(string path) where T : Object => assets.TryGetValue(path, out var o) && o != null ? o as T : null;
         internal static void Clear() => assets.Clear();
     }
 }

@@ -1,8 +1,6 @@
 // Stand-in for Unity's SceneManager: loads the scenes the player registered, at the end of the frame.
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
-
     public partial struct Scene
     {
         public string name { get; internal set; }

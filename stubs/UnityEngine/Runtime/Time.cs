@@ -1,18 +1,14 @@
 // Stand-in for Unity's Time and Screen: a fixed 0.02 s step per frame and a 1920x1080 screen.
-using System.Diagnostics;
-
 namespace UnityEngine
 {
     public static partial class Time
     {
         const float step = 0.02f;
-        static readonly Stopwatch clock = Stopwatch.StartNew();
 
         public static float time { get; private set; }
         public static float deltaTime => step;
         public static float fixedDeltaTime => step;
         public static int frameCount { get; private set; }
-        public static float realtimeSinceStartup => (float)clock.Elapsed.TotalSeconds;
 
         internal static void Advance()
         {
@@ -20,11 +16,7 @@ namespace UnityEngine
             frameCount++;
         }
 
-        internal static void Clear()
-        {
-            time = 0; frameCount = 0;
-            clock.Restart();
-        }
+        internal static void Clear() { time = 0; frameCount = 0; }
     }
 
     public static partial class Screen

@@ -5,18 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World, Self }
-
     public partial class Transform : Component, IEnumerable
     {
         [NonSerialized] internal Transform parentT;
         [NonSerialized] internal readonly List<Transform> children = new List<Transform>();
-        Vector3 _localPosition;
-        Quaternion _localRotation = Quaternion.identity;
-        Vector3 _localScale = Vector3.one;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
-        public Transform root { get { var t = this; while (t.parentT != null) t = t.parentT; return t; } }
         public int childCount => children.Count;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToArray().GetEnumerator();
@@ -69,64 +63,53 @@ namespace UnityEngine
 
         static float Div(float a, float b) => b == 0 ? 0 : a / b;
 
-        public Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
-        public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
-        public Vector3 localScale { get => _localScale; set => _localScale = value; }
-        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => _localRotation = Quaternion.Euler(value); }
+        public Vector3 localPosition { get; set; }
+        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        public Vector3 localScale { get; set; } = Vector3.one;
+        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
         {
-            get => parentT != null ? parentT.TransformPoint(_localPosition) : _localPosition;
-            set => _localPosition = parentT != null ? parentT.InverseTransformPoint(value) : value;
+            get => parentT != null ? parentT.TransformPoint(localPosition) : localPosition;
+            set => localPosition = parentT != null ? parentT.InverseTransformPoint(value) : value;
         }
 
         public Quaternion rotation
         {
-            get => parentT != null ? parentT.rotation * _localRotation : _localRotation;
-            set => _localRotation = parentT != null ? Quaternion.Inverse(parentT.rotation) * value : value;
+            get => parentT != null ? parentT.rotation * localRotation : localRotation;
+            set => localRotation = parentT != null ? Quaternion.Inverse(parentT.rotation) * value : value;
         }
 
         public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 lossyScale => parentT != null ? Vector3.Scale(parentT.lossyScale, _localScale) : _localScale;
+        public Vector3 lossyScale => parentT != null ? Vector3.Scale(parentT.lossyScale, localScale) : localScale;
         public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 right => rotation * Vector3.right;
-        public Vector3 up => rotation * Vector3.up;
 
         public Vector3 TransformPoint(Vector3 p)
         {
-            var local = _localPosition + _localRotation * Vector3.Scale(_localScale, p);
+            var local = localPosition + localRotation * Vector3.Scale(localScale, p);
             return parentT != null ? parentT.TransformPoint(local) : local;
         }
 
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             if (parentT != null) p = parentT.InverseTransformPoint(p);
-            var v = Quaternion.Inverse(_localRotation) * (p - _localPosition);
-            return new Vector3(Div(v.x, _localScale.x), Div(v.y, _localScale.y), Div(v.z, _localScale.z));
+            var v = Quaternion.Inverse(localRotation) * (p - localPosition);
+            return new Vector3(Div(v.x, localScale.x), Div(v.y, localScale.y), Div(v.z, localScale.z));
         }
 
-        public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Matrix4x4 localToWorldMatrix => parentT != null ? parentT.localToWorldMatrix * Matrix4x4.TRS(_localPosition, _localRotation, _localScale) : Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
-        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
-
-        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        public Matrix4x4 localToWorldMatrix
         {
-            var q = Quaternion.Euler(eulers);
-            if (relativeTo == Space.Self) _localRotation = _localRotation * q;
-            else rotation = q * rotation;
+            get { var m = Matrix4x4.TRS(localPosition, localRotation, localScale); return parentT != null ? parentT.localToWorldMatrix * m : m; }
         }
 
-        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
+        public void Rotate(Vector3 eulers) => localRotation = localRotation * Quaternion.Euler(eulers);
 
-        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
-        public void LookAt(Transform target, Vector3 worldUp) => LookAt(target.position, worldUp);
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Transform target) => LookAt(target.position);
 
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Vector3 worldPosition)
         {
             var dir = worldPosition - position;
-            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, worldUp);
+            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir);
         }
     }
 

@@ -5,15 +5,9 @@ namespace TMPro
 {
     public abstract partial class TMP_Text : MaskableGraphic
     {
-        protected string m_text = "";
+        public string text { get; set; } = "";
 
-        public virtual string text
-        {
-            get => m_text;
-            set => m_text = value ?? "";
-        }
-
-        public void SetText(string sourceText) => text = sourceText;
+        public void SetText(string sourceText) => text = sourceText ?? "";
     }
 
     public partial class TextMeshProUGUI : TMP_Text

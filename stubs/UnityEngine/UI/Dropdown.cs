@@ -6,77 +6,54 @@ namespace UnityEngine.UI
 {
     public partial class Dropdown : Selectable
     {
-        [System.Serializable]
         public class OptionData
         {
-            public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
             public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
 
             public string text { get; set; }
             public Sprite image { get; set; }
         }
 
-        [System.Serializable]
         public class DropdownEvent : UnityEvent<int> { }
 
         List<OptionData> m_Options = new List<OptionData>();
         int m_Value;
 
         public Text captionText { get; set; }
-        public Image captionImage { get; set; }
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
 
         public List<OptionData> options
         {
             get => m_Options;
-            set { m_Options = value ?? new List<OptionData>(); RefreshShownValue(); }
+            set { m_Options = value; RefreshShownValue(); }
         }
 
         public int value
         {
             get => m_Value;
-            set => Set(value, true);
-        }
-
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        void Set(int input, bool sendCallback)
-        {
-            if (m_Options.Count == 0)
-                return;
-            input = System.Math.Clamp(input, 0, m_Options.Count - 1);
-            if (input == m_Value)
-                return;
-            m_Value = input;
-            RefreshShownValue();
-            if (sendCallback)
+            set
+            {
+                if (m_Options.Count == 0)
+                    return;
+                value = System.Math.Clamp(value, 0, m_Options.Count - 1);
+                if (value == m_Value)
+                    return;
+                m_Value = value;
+                RefreshShownValue();
                 onValueChanged.Invoke(m_Value);
+            }
         }
 
         public void RefreshShownValue()
         {
-            OptionData shown = m_Options.Count > 0 ? m_Options[System.Math.Clamp(m_Value, 0, m_Options.Count - 1)] : null;
             if (captionText != null)
-                captionText.text = shown?.text ?? "";
-            if (captionImage != null)
-            {
-                captionImage.sprite = shown?.image;
-                captionImage.enabled = captionImage.sprite != null;
-            }
+                captionText.text = m_Options.Count > 0 ? m_Options[System.Math.Clamp(m_Value, 0, m_Options.Count - 1)].text ?? "" : "";
         }
 
         public void AddOptions(List<OptionData> options)
         {
             m_Options.AddRange(options);
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<string> options)
-        {
-            foreach (string s in options)
-                m_Options.Add(new OptionData(s));
             RefreshShownValue();
         }
 

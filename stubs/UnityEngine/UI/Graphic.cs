@@ -1,19 +1,11 @@
-// Stand-in for Unity's Graphic and MaskableGraphic: a UI element's colour and raycast flag.
+// Stand-in for Unity's Graphic and MaskableGraphic: a UI element's colour.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
     public abstract partial class Graphic : UIBehaviour
     {
-        protected Color m_Color = Color.white;
-
-        public virtual Color color
-        {
-            get => m_Color;
-            set => m_Color = value;
-        }
-
-        public virtual bool raycastTarget { get; set; } = true;
+        public Color color { get; set; } = Color.white;
     }
 
     public abstract partial class MaskableGraphic : Graphic

@@ -1,13 +1,9 @@
-// Stand-in for Unity's LayoutGroup and GridLayoutGroup: keep their cell settings.
+// Stand-in for Unity's GridLayoutGroup: keeps its cell size.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public abstract partial class LayoutGroup : UIBehaviour
-    {
-    }
-
-    public partial class GridLayoutGroup : LayoutGroup
+    public partial class GridLayoutGroup : UIBehaviour
     {
         public Vector2 cellSize { get; set; } = new Vector2(100f, 100f);
     }

@@ -6,10 +6,8 @@ namespace UnityEngine.UI
 {
     public partial class InputField : Selectable
     {
-        [System.Serializable]
         public class SubmitEvent : UnityEvent<string> { }
 
-        [System.Serializable]
         public class OnChangeEvent : UnityEvent<string> { }
 
         string m_Text = "";
@@ -53,19 +51,11 @@ namespace UnityEngine.UI
             onEndEdit.Invoke(m_Text);
         }
 
-        public override void OnSelect(BaseEventData eventData)
-        {
-            base.OnSelect(eventData);
-            ActivateInputField();
-        }
+        public override void OnSelect(BaseEventData eventData) => ActivateInputField();
 
-        public override void OnDeselect(BaseEventData eventData)
-        {
-            DeactivateInputField();
-            base.OnDeselect(eventData);
-        }
+        public override void OnDeselect(BaseEventData eventData) => DeactivateInputField();
 
-        protected virtual void OnDisable()
+        void OnDisable()
         {
             DeactivateInputField();
         }

@@ -6,7 +6,6 @@ namespace UnityEngine.UI
 {
     public partial class Slider : Selectable
     {
-        [Serializable]
         public class SliderEvent : UnityEvent<float> { }
 
         float m_MinValue;
@@ -19,43 +18,36 @@ namespace UnityEngine.UI
         public float minValue
         {
             get => m_MinValue;
-            set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value, true); } }
+            set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } }
         }
 
         public float maxValue
         {
             get => m_MaxValue;
-            set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value, true); } }
+            set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } }
         }
 
         public bool wholeNumbers
         {
             get => m_WholeNumbers;
-            set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value, true); } }
+            set { if (m_WholeNumbers != value) { m_WholeNumbers = value; Set(m_Value); } }
         }
 
-        public virtual float value
+        public float value
         {
-            get => m_WholeNumbers ? MathF.Round(m_Value) : m_Value;
-            set => Set(value, true);
+            get => m_Value;
+            set => Set(value);
         }
 
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        float ClampValue(float input)
+        void Set(float input)
         {
             float v = Math.Clamp(input, Math.Min(m_MinValue, m_MaxValue), Math.Max(m_MinValue, m_MaxValue));
-            return m_WholeNumbers ? MathF.Round(v) : v;
-        }
-
-        protected virtual void Set(float input, bool sendCallback)
-        {
-            float v = ClampValue(input);
+            if (m_WholeNumbers)
+                v = MathF.Round(v);
             if (m_Value == v)
                 return;
             m_Value = v;
-            if (sendCallback)
-                onValueChanged.Invoke(v);
+            onValueChanged.Invoke(v);
         }
     }
 }

@@ -7,20 +7,18 @@ namespace UnityEngine.UI
 
         public Text()
         {
-            m_Color = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
+            color = new Color(50f / 255f, 50f / 255f, 50f / 255f, 1f);
         }
 
-        public virtual string text
+        public string text
         {
             get => m_Text;
             set => m_Text = value ?? "";
         }
 
         public Font font;
-        public int fontSize = 14;
-        public TextAnchor alignment = TextAnchor.UpperLeft;
+        public TextAnchor alignment;
         public bool resizeTextForBestFit;
-        public int resizeTextMinSize = 10;
         public int resizeTextMaxSize = 40;
     }
 }

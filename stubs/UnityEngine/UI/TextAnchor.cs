@@ -1,10 +1,5 @@
 // Stand-in for Unity's TextAnchor: where text sits in its box.
 namespace UnityEngine
 {
-    public enum TextAnchor
-    {
-        UpperLeft, UpperCenter, UpperRight,
-        MiddleLeft, MiddleCenter, MiddleRight,
-        LowerLeft, LowerCenter, LowerRight
-    }
+    public enum TextAnchor { UpperLeft = 0, LowerCenter = 7 }
 }

@@ -6,7 +6,6 @@ namespace UnityEngine.UI
 {
     public partial class Toggle : Selectable, IPointerClickHandler
     {
-        [System.Serializable]
         public class ToggleEvent : UnityEvent<bool> { }
 
         bool m_IsOn = true;
@@ -16,18 +15,13 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => m_IsOn;
-            set => Set(value, true);
-        }
-
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
-        void Set(bool value, bool sendCallback)
-        {
-            if (m_IsOn == value)
-                return;
-            m_IsOn = value;
-            if (sendCallback)
+            set
+            {
+                if (m_IsOn == value)
+                    return;
+                m_IsOn = value;
                 onValueChanged.Invoke(m_IsOn);
+            }
         }
 
         public virtual void OnPointerClick(PointerEventData eventData)
