@@ -74,7 +74,9 @@ public partial class PlayerHost
             Hover(go);
             SelectFor(go);
             foreach (var h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(Pointer(button));
-            Hold(button, frames);
+            Input.SetMouseButton(button, true);
+            Frames(frames);
+            Input.SetMouseButton(button, false);
             foreach (var h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(Pointer(button));
             Frame();
             return done;
@@ -105,13 +107,6 @@ public partial class PlayerHost
         var mesh = go.GetComponent<MeshCollider>();
         if (mesh != null && mesh.enabled && mesh.sharedMesh != null && mesh.sharedMesh.vertexCount > 0) return go.transform.TransformPoint(mesh.sharedMesh.bounds.center);
         return go.transform.position;
-    }
-
-    void Hold(int button, int frames)
-    {
-        Input.SetMouseButton(button, true);
-        Frames(frames);
-        Input.SetMouseButton(button, false);
     }
 
     // More PATHs after SECONDS: the held button is dragged over each in turn.
@@ -218,9 +213,7 @@ public partial class PlayerHost
         if (t == typeof(string)) { value = arg; return true; }
         if (t == typeof(bool)) { bool ok = bool.TryParse(arg, out bool b); value = b; return ok; }
         if (t == typeof(int)) { bool ok = int.TryParse(arg, NumberStyles.Integer, inv, out int i); value = i; return ok; }
-        if (t == typeof(long)) { bool ok = long.TryParse(arg, NumberStyles.Integer, inv, out long l); value = l; return ok; }
         if (t == typeof(float)) { bool ok = float.TryParse(arg, NumberStyles.Float, inv, out float f); value = f; return ok; }
-        if (t == typeof(double)) { bool ok = double.TryParse(arg, NumberStyles.Float, inv, out double d); value = d; return ok; }
         if (t.IsEnum) { bool ok = Enum.TryParse(t, arg, true, out object e); value = e; return ok; }
         if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
         {

@@ -19,7 +19,7 @@ public partial class PlayerHost
     public const float FrameTime = 0.02f;
 
     public bool Pace = true;
-    public TextWriter Output;
+    readonly TextWriter output;
     public bool Quit => quit || PlayerLoop.quitRequested;
 
     readonly object outLock = new object();
@@ -29,23 +29,23 @@ public partial class PlayerHost
     double nextFrame;
     long frameCount;
 
-    public PlayerHost(TextWriter output = null)
+    public PlayerHost(TextWriter output)
     {
-        Output = output ?? Console.Out;
+        this.output = output;
     }
 
     public void Print(string line)
     {
         lock (outLock)
         {
-            Output.WriteLine(line);
-            Output.Flush();
+            output.WriteLine(line);
+            output.Flush();
             capture?.AppendLine(line);
         }
     }
 
-    // args: [SCENE] [--url URL] [--master HOST:PORT]; returns what the first frames printed.
-    public string Start(params string[] args)
+    // args: [SCENE] [--url URL] [--master HOST:PORT]
+    public void Start(params string[] args)
     {
         string scene = FirstScene;
         SceneKit.ServerUrl = "http://127.0.0.1:8080/";
@@ -67,7 +67,7 @@ public partial class PlayerHost
         quit = false;
         hover = null;
         EventSystem.pointerOverObject = null;
-        return Capture(() =>
+        Capture(() =>
         {
             GameFolder.Prepare();
             // A launch reads the settings and the language anew from the working folder.

@@ -9,9 +9,8 @@ using UnityEngine.UI;
 
 public static class SceneKit
 {
-    public static string ServerUrl = "http://127.0.0.1:8080/";
-    public static string MasterHost = "127.0.0.1";
-    public static int MasterPort = 1306;
+    public static string ServerUrl, MasterHost;
+    public static int MasterPort;
 
     static Sprite blankSprite;
 
@@ -37,60 +36,27 @@ public static class SceneKit
     // Adds a component the way the editor's menu would: UI controls get their usual graphic and child texts.
     public static Component Add(GameObject go, Type t)
     {
-        if (t == typeof(Transform) || t == typeof(RectTransform)) return go.transform;
-        if (t == typeof(Graphic) || t == typeof(MaskableGraphic)) t = typeof(Image);
-        else if (t == typeof(Selectable)) t = typeof(Button);
-        else if (t == typeof(Collider)) t = typeof(BoxCollider);
-        else if (t == typeof(Renderer)) t = typeof(MeshRenderer);
-        if (t.IsAbstract) return null;
-        var have = go.GetComponent(t);
-        if (have != null && (t == typeof(Image) || t == typeof(Text))) return have;
-        if (t == typeof(Button))
-        {
-            var img = Add<Image>(go);
-            var b = go.AddComponent<Button>();
-            b.targetGraphic = img;
-            Obj<Text>("Text", go.transform);
-            return b;
-        }
-        if (t == typeof(Toggle))
-        {
-            var img = Add<Image>(go);
-            Obj<Text>("Label", go.transform);
-            var tg = go.AddComponent<Toggle>();
-            tg.targetGraphic = img;
-            return tg;
-        }
-        if (t == typeof(InputField) || t == typeof(Slider))
+        if (t == typeof(Transform)) return go.transform;
+        if (typeof(Selectable).IsAssignableFrom(t))
         {
             var img = Add<Image>(go);
             var sel = (Selectable)go.AddComponent(t);
             sel.targetGraphic = img;
+            if (t == typeof(Button)) Obj<Text>("Text", go.transform);
+            else if (t == typeof(Toggle)) Obj<Text>("Label", go.transform);
+            else if (sel is Dropdown d) d.captionText = Obj<Text>("Label", go.transform);
             return sel;
         }
-        if (t == typeof(Dropdown))
-        {
-            var img = Add<Image>(go);
-            var label = Obj<Text>("Label", go.transform);
-            var d = go.AddComponent<Dropdown>();
-            d.targetGraphic = img;
-            d.captionText = label;
-            return d;
-        }
-        if (t == typeof(Image))
-        {
-            var img = go.AddComponent<Image>();
-            img.sprite = BlankSprite();
-            return img;
-        }
-        return go.AddComponent(t);
+        var c = go.AddComponent(t);
+        if (c is Image image) image.sprite = BlankSprite();
+        return c;
     }
 
-    public static Canvas Canvas(string name = "Canvas")
+    public static Canvas Canvas()
     {
         if (UnityEngine.Object.FindObjectOfType<EventSystem>() == null)
             Obj("EventSystem", null, typeof(EventSystem));
-        return Obj<Canvas>(name);
+        return Obj<Canvas>("Canvas");
     }
 
     public static Camera MainCamera(Vector3 position, Vector3 euler)
@@ -116,28 +82,20 @@ public static class SceneKit
         return img;
     }
 
-    public static Text Text(string name, Transform parent, string text = "", string key = null, string section = "")
+    public static Text Text(string name, Transform parent, string text = "", string key = null) => Label(Obj<Text>(name, parent), text, key);
+
+    // A text, translated by key if one is given.
+    static Text Label(Text t, string text, string key)
     {
-        var t = Obj<Text>(name, parent);
         t.text = text;
-        if (key != null) Translate(t, key, section);
+        if (key != null) t.gameObject.AddComponent<StaticTranslation>().key = key;
         return t;
     }
 
-    public static StaticTranslation Translate(Text t, string key, string section = "")
-    {
-        var st = t.gameObject.AddComponent<StaticTranslation>();
-        st.key = key;
-        st.section = section;
-        return st;
-    }
-
-    public static Button Button(string name, Transform parent, string label, UnityAction onClick = null, string key = null, string section = "")
+    public static Button Button(string name, Transform parent, string label, UnityAction onClick = null, string key = null)
     {
         var b = Obj<Button>(name, parent);
-        var t = b.GetComponentInChildren<Text>(true);
-        t.text = label;
-        if (key != null) Translate(t, key, section);
+        Label(b.GetComponentInChildren<Text>(true), label, key);
         if (onClick != null) b.onClick.AddListener(onClick);
         return b;
     }
@@ -160,12 +118,12 @@ public static class SceneKit
         return s;
     }
 
-    public static Toggle Toggle(string name, Transform parent, string label, bool isOn, UnityAction<bool> onChange = null)
+    public static Toggle Toggle(string name, Transform parent, string key, bool isOn, UnityAction<bool> onChange)
     {
         var tg = Obj<Toggle>(name, parent);
-        tg.GetComponentInChildren<Text>(true).text = label;
+        Label(tg.GetComponentInChildren<Text>(true), "", key);
         tg.isOn = isOn;
-        if (onChange != null) tg.onValueChanged.AddListener(onChange);
+        tg.onValueChanged.AddListener(onChange);
         return tg;
     }
 
@@ -179,16 +137,21 @@ public static class SceneKit
         return d;
     }
 
-    public static Sprite BlankSprite()
+    public static Sprite BlankSprite() => blankSprite != null ? blankSprite : blankSprite = NewSprite("blank");
+
+    public static Sprite NewSprite(string name)
     {
-        if (blankSprite != null) return blankSprite;
-        var tex = new Texture2D(4, 4);
-        blankSprite = Sprite.Create(tex, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-        blankSprite.name = "blank";
-        return blankSprite;
+        var s = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+        s.name = name;
+        return s;
     }
 
-    public static Material NewMaterial() => new Material(Shader.Find("Standard"));
+    public static Material NewMaterial(string name = null)
+    {
+        var m = new Material(Shader.Find("Standard"));
+        if (name != null) m.name = name;
+        return m;
+    }
 
     // Gives every unset reference field its own child object named after the field, as a scene holds one object per reference.
     public static T Fill<T>(T c, int depth = 2) where T : Component
@@ -204,9 +167,7 @@ public static class SceneKit
                 else if (ft == typeof(GameObject)) f.SetValue(c, Obj(f.Name, c.transform));
                 else if (typeof(Component).IsAssignableFrom(ft))
                 {
-                    var child = Obj(f.Name, c.transform);
-                    var added = Add(child, ft);
-                    if (added == null) { UnityEngine.Object.DestroyImmediate(child); continue; }
+                    var added = Add(Obj(f.Name, c.transform), ft);
                     f.SetValue(c, added);
                     if (depth > 1 && added is MonoBehaviour mb && ft.Assembly == typeof(StaticTranslation).Assembly)
                         Fill(mb, depth - 1);

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Security.Cryptography;
 using System.Text;
 
 namespace ServerStandIn
@@ -68,7 +67,7 @@ namespace ServerStandIn
         User start;
         readonly Dictionary<string, User> users = new Dictionary<string, User>();
         readonly Dictionary<string, string> sharedMaps = new Dictionary<string, string>();
-        public List<ServerInfo> servers = new List<ServerInfo>();
+        public List<ServerInfo> servers;
 
         string reading;
 
@@ -105,10 +104,6 @@ namespace ServerStandIn
             {
                 name = s.name, password = s.Get("password"), script = s.Get("script"), players = s.Int("players"), port = s.Int("port")
             }).ToList();
-            string mapDir = Path.Combine(dir, "sharedmaps");
-            if (Directory.Exists(mapDir))
-                foreach (var f in Directory.GetFiles(mapDir))
-                    sharedMaps[Path.GetFileNameWithoutExtension(f).ToUpperInvariant()] = File.ReadAllText(f).Trim();
         }
 
         static int Id(Section s) => int.Parse(s.name, inv);
@@ -201,12 +196,6 @@ namespace ServerStandIn
         static string Size(long bytes) => bytes < 1024 ? bytes + " B"
             : bytes < 1024 * 1024 ? (bytes / 1024.0).ToString("0.0", inv) + " KB" : (bytes / 1048576.0).ToString("0.0", inv) + " MB";
 
-        string PacksHash()
-        {
-            var text = string.Join("\n", packs.Select(p => p.id + "\t" + Convert.ToBase64String(p.image)));
-            return Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
-        }
-
         // Answer of one web page: (HTTP status, text).
         public (int, string) Answer(string page, Dictionary<string, string> q)
         {
@@ -246,7 +235,7 @@ namespace ServerStandIn
                         return (200, user.coins.ToString(inv));
                     case "packs.php":
                         {
-                            if (F("hash") == "true") return (200, PacksHash());
+                            if (F("hash") == "true") return (200, Server.Md5(string.Join("\n", packs.Select(p => p.id + "\t" + Convert.ToBase64String(p.image)))));
                             bool images = F("load_images") == "true";
                             return (200, string.Join("\0", packs.Select(p => string.Join("\t", new[] { p.id.ToString(inv), p.name }
                                 .Concat(images ? new[] { "data:image/png;base64," + Convert.ToBase64String(p.image) } : new string[0])

@@ -1,5 +1,4 @@
 // Stand-in for the card and pack artwork the game's web server hands out: small single-colour PNG images.
-using System;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
@@ -31,14 +30,12 @@ namespace ServerStandIn
 
         static void Chunk(Stream s, string type, byte[] data)
         {
-            var buf = new byte[8 + data.Length];
+            var buf = new byte[12 + data.Length];
             WriteBE(buf, 0, (uint)data.Length);
             Encoding.ASCII.GetBytes(type, 0, 4, buf, 4);
-            Array.Copy(data, 0, buf, 8, data.Length);
-            s.Write(buf, 0, buf.Length);
-            var crc = new byte[4];
-            WriteBE(crc, 0, Crc(buf, 4, 4 + data.Length));
-            s.Write(crc, 0, 4);
+            data.CopyTo(buf, 8);
+            WriteBE(buf, 8 + data.Length, Crc(buf, 4, 4 + data.Length));
+            s.Write(buf);
         }
 
         static void WriteBE(byte[] b, int at, uint v)

@@ -1,5 +1,6 @@
 // Stand-in for the game's server machines: the console program that starts the web, master and game servers.
 using System;
+using System.IO;
 using System.Threading;
 
 namespace ServerStandIn
@@ -26,7 +27,7 @@ namespace ServerStandIn
             }
             try
             {
-                new Server(data, httpPort, masterPort, script).Start();
+                new Server(data, httpPort, masterPort, script == null ? null : Server.Lines(Path.GetFullPath(script))).Start();
             }
             catch (Exception e)
             {

@@ -18,10 +18,9 @@ namespace ServerStandIn
             public string Source;      // "web", "master" or "game"
             public int Port;
             public string Name;        // web: the page ("cards.php"); master: the mode ("pvp", "pve1.1"); game: the packet's command, "join" or "reconnect"
-            public string[] Params = new string[0];
-            public Dictionary<string, string> Fields = new Dictionary<string, string>();
+            public string[] Params;
+            public Dictionary<string, string> Fields;
             public string Field(string key) => Fields.TryGetValue(key, out var v) ? v : null;
-            public override string ToString() => Source + " " + Port + " " + Name + " " + string.Join(" | ", Params) + string.Concat(Fields.Select(f => " " + f.Key + "=" + f.Value));
         }
 
         public Action<string> Output = Console.WriteLine;
@@ -35,15 +34,13 @@ namespace ServerStandIn
         TcpListener http, master;
         volatile bool stopped;
 
-        public Server(string dataDir = null, int httpPort = 0, int masterPort = 0, string scriptFile = null)
-            : this(dataDir, httpPort, masterPort, scriptFile == null ? null : Lines(Path.GetFullPath(scriptFile))) { }
-
-        static Func<string[]> Lines(string file) => () => File.ReadAllLines(file);
+        // A script file is read anew for each join.
+        public static Func<string[]> Lines(string file) => () => File.ReadAllLines(file);
 
         public Server(string dataDir, int httpPort, int masterPort, string[] scriptLines)
             : this(dataDir, httpPort, masterPort, () => scriptLines ?? new string[0]) { }
 
-        Server(string dataDir, int httpPort, int masterPort, Func<string[]> script)
+        public Server(string dataDir, int httpPort, int masterPort, Func<string[]> script)
         {
             Data = new GameData(dataDir == null ? Path.Combine(AppContext.BaseDirectory, "data") : Path.GetFullPath(dataDir));
             Data.listed = () => { lock (games) return games.Where(g => g.Listed).ToList(); };
@@ -55,7 +52,7 @@ namespace ServerStandIn
 
         public static string Md5(string text) => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(text))).ToLowerInvariant();
 
-        public (int Http, int Master) Start()
+        public void Start()
         {
             http = Listen(HttpPort, ServeHttp, out HttpPort);
             master = Listen(MasterPort, ServeMaster, out MasterPort);
@@ -68,7 +65,6 @@ namespace ServerStandIn
                 lock (games) games.Add(g);
                 Print("game server \"" + s.name + "\" on 127.0.0.1:" + g.Start() + (s.password.Length > 0 ? " (password)" : ""));
             }
-            return (HttpPort, MasterPort);
         }
 
         TcpListener Listen(int port, Action<Socket> serve, out int actual)
@@ -113,23 +109,6 @@ namespace ServerStandIn
         public Received[] Requests(string page) => Log.Where(r => r.Source == "web" && r.Name == page).ToArray();
 
         public Received[] Packets(string command) => Log.Where(r => r.Source == "game" && r.Name == command).ToArray();
-
-        // Waits until something matching has been received; null after the timeout.
-        public Received WaitFor(Func<Received, bool> match, double seconds = 10)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            lock (log)
-            {
-                while (true)
-                {
-                    var r = log.FirstOrDefault(match);
-                    if (r != null) return r;
-                    var left = until - DateTime.UtcNow;
-                    if (left <= TimeSpan.Zero) return null;
-                    Monitor.Wait(log, left);
-                }
-            }
-        }
 
         public void Print(string line)
         {
@@ -180,13 +159,6 @@ namespace ServerStandIn
             return Encoding.UTF8.GetString(b.ToArray()).TrimEnd('\r');
         }
 
-        static byte[] ReadExactly(Stream st, int n)
-        {
-            var buf = new byte[n];
-            st.ReadExactly(buf, 0, n);
-            return buf;
-        }
-
         static void ParseQuery(string text, Dictionary<string, string> into)
         {
             foreach (var pair in text.Split('&', StringSplitOptions.RemoveEmptyEntries))
@@ -194,20 +166,6 @@ namespace ServerStandIn
                 int eq = pair.IndexOf('=');
                 string k = WebUtility.UrlDecode(eq < 0 ? pair : pair.Substring(0, eq)).Trim();
                 into[k] = eq < 0 ? "" : WebUtility.UrlDecode(pair.Substring(eq + 1)).Trim();
-            }
-        }
-
-        static void ParseMultipart(string body, string boundary, Dictionary<string, string> into)
-        {
-            foreach (var part in body.Split("--" + boundary))
-            {
-                int head = part.IndexOf("\r\n\r\n");
-                if (head < 0) continue;
-                var m = System.Text.RegularExpressions.Regex.Match(part.Substring(0, head), "name=\"?([^\";\r\n]*)\"?");
-                if (!m.Success) continue;
-                string v = part.Substring(head + 4);
-                if (v.EndsWith("\r\n")) v = v.Substring(0, v.Length - 2);
-                into[m.Groups[1].Value] = v.Trim();
             }
         }
 
@@ -221,13 +179,8 @@ namespace ServerStandIn
                 var headers = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
                 for (string h = ReadLine(st); !string.IsNullOrEmpty(h); h = ReadLine(st))
                     if (h.IndexOf(':') > 0) headers[h.Substring(0, h.IndexOf(':')).Trim()] = h.Substring(h.IndexOf(':') + 1).Trim();
-                var body = new MemoryStream();
-                if (headers.TryGetValue("Content-Length", out var len)) body.Write(ReadExactly(st, int.Parse(len)));
-                else if (headers.TryGetValue("Transfer-Encoding", out var te) && te.Contains("chunked"))
-                {
-                    for (int n; (n = Convert.ToInt32(ReadLine(st).Split(';')[0].Trim(), 16)) > 0; ReadLine(st)) body.Write(ReadExactly(st, n));
-                    while (!string.IsNullOrEmpty(ReadLine(st))) { }
-                }
+                var body = new byte[headers.TryGetValue("Content-Length", out var len) ? int.Parse(len) : 0];
+                st.ReadExactly(body);
                 // Method first, version last: a target with a raw space (Updater's " &since=") stays whole.
                 int sp1 = request.IndexOf(' '), sp2 = request.LastIndexOf(' ');
                 string method = request.Substring(0, sp1), target = sp2 > sp1 ? request.Substring(sp1 + 1, sp2 - sp1 - 1) : request.Substring(sp1 + 1);
@@ -235,10 +188,8 @@ namespace ServerStandIn
                 string path = WebUtility.UrlDecode(qm < 0 ? target : target.Substring(0, qm));
                 var fields = new Dictionary<string, string>();
                 if (qm >= 0) ParseQuery(target.Substring(qm + 1), fields);
-                string type = headers.TryGetValue("Content-Type", out var t) ? t : "", text = Encoding.UTF8.GetString(body.ToArray());
-                if (type.StartsWith("application/x-www-form-urlencoded")) ParseQuery(text, fields);
-                else if (type.StartsWith("multipart/form-data"))
-                    ParseMultipart(text, type.Substring(type.IndexOf("boundary=") + 9).Trim('"'), fields);
+                if (headers.TryGetValue("Content-Type", out var type) && type.StartsWith("application/x-www-form-urlencoded"))
+                    ParseQuery(Encoding.UTF8.GetString(body), fields);
                 string page = path.Substring(path.LastIndexOf('/') + 1);
                 Record("web", HttpPort, page, null, fields, "web " + method + " " + path + string.Concat(fields.Select(f => " " + f.Key + "=" + Show(f.Value))));
                 var (status, answer) = Data.Answer(page, fields);

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using K = SceneKit;
-using Kind = MapObjects.MapObjectElement.MapObjectType;
 
 public static class GameScene
 {
@@ -125,7 +124,7 @@ public static class GameScene
         Mesh("Head", arrow.transform, Mat("Arrow"));
 
         var mo = K.Obj<MapObjects>("MapObjects");
-        mo.objects = Catalogue();
+        mo.objects = MapEditorScene.Catalogue();
         mo.skyboxes = new[] { Mat("Skybox Day"), Mat("Skybox Dusk"), Mat("Skybox Night") };
         mo.spawn_parent = K.Obj("Spawned", mo.transform).transform;
         Board(K.Obj<MapManager>("MapManager"), mini);
@@ -237,22 +236,5 @@ public static class GameScene
         return r;
     }
 
-    static Material Mat(string name)
-    {
-        var m = K.NewMaterial();
-        m.name = name;
-        return m;
-    }
-
-    // The map editor's catalogue (as MapEditorScene's).
-    public static MapObjects.MapObjectElement[] Catalogue() => new[]
-    {
-        ("House", Kind.BUILDING, "Stone"), ("Tower", Kind.BUILDING, "Stone"), ("Wall", Kind.WALL, "Stone"), ("Fence", Kind.WALL, "Wood"),
-        ("Ship", Kind.SHIPS, "Wood,Wool"), ("Boat", Kind.SHIPS, "Wood"), ("Tree", Kind.NATURE, "Leaves"), ("Rock", Kind.NATURE, "Stone")
-    }.Select(e =>
-    {
-        var go = K.Prefab(e.Item1, typeof(MeshFilter), typeof(MeshRenderer));
-        go.GetComponent<MeshRenderer>().materials = e.Item3.Split(',').Select(Mat).ToArray();
-        return new MapObjects.MapObjectElement { objekt = go, category = e.Item2 };
-    }).ToArray();
+    static Material Mat(string name) => K.NewMaterial(name);
 }

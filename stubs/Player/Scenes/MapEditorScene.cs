@@ -4,40 +4,41 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 using Kind = MapObjects.MapObjectElement.MapObjectType;
+using K = SceneKit;
 
 public static class MapEditorScene
 {
     public static void Build()
     {
-        var sky = SceneKit.MainCamera(new Vector3(0, 25, 0), new Vector3(90, 0, 0)).gameObject.AddComponent<Skybox>();
-        var ui = SceneKit.Canvas().transform;
-        var go = SceneKit.Obj("MapEditor");
+        var sky = K.MainCamera(new Vector3(0, 25, 0), new Vector3(90, 0, 0)).gameObject.AddComponent<Skybox>();
+        var ui = K.Canvas().transform;
+        var go = K.Obj("MapEditor");
         go.SetActive(false);
         var c = go.AddComponent<MapEditorController>();
         c.team_colors = new[] { Color.red, Color.blue, Color.green, Color.yellow };
-        c.mapHolder = SceneKit.Obj("mapHolder").transform;
-        c.mapObjectParent = SceneKit.Obj("mapObjectParent").transform;
-        c.borderPreview = SceneKit.Obj("borderPreview", null, typeof(MeshRenderer)).transform;
+        c.mapHolder = K.Obj("mapHolder").transform;
+        c.mapObjectParent = K.Obj("mapObjectParent").transform;
+        c.borderPreview = K.Obj("borderPreview", null, typeof(MeshRenderer)).transform;
         c.emptyField = Mat("Empty", new Color(1, 1, 1, 0.25f));
         c.playerBase = Mat("PlayerBase", Color.white);
         c.buildField = Mat("BuildField", new Color(0.55f, 0.4f, 0.25f));
         c.decoField = Mat("DecoField", new Color(0.3f, 0.55f, 0.25f));
-        c.platformPrefab = SceneKit.Prefab("Platform", typeof(MeshRenderer), typeof(BoxCollider), typeof(EditorPlatform));
-        c.crownObject = SceneKit.Prefab("Crown", typeof(MeshRenderer), typeof(BossLife));
-        SceneKit.Obj<TextMesh>("Life", c.crownObject.transform);
-        c.flagObject = SceneKit.Prefab("Flag", typeof(SpriteRenderer));
-        c.flagObject.GetComponent<SpriteRenderer>().sprite = SceneKit.BlankSprite();
+        c.platformPrefab = K.Prefab("Platform", typeof(MeshRenderer), typeof(BoxCollider), typeof(EditorPlatform));
+        c.crownObject = K.Prefab("Crown", typeof(MeshRenderer), typeof(BossLife));
+        K.Obj<TextMesh>("Life", c.crownObject.transform);
+        c.flagObject = K.Prefab("Flag", typeof(SpriteRenderer));
+        c.flagObject.GetComponent<SpriteRenderer>().sprite = K.BlankSprite();
 
-        var land = SceneKit.Obj("LowPolyEditor", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(LowPolyTerrain), typeof(LowPolyEditor));
+        var land = K.Obj("LowPolyEditor", null, typeof(MeshFilter), typeof(MeshRenderer), typeof(MeshCollider), typeof(LowPolyTerrain), typeof(LowPolyEditor));
         land.GetComponent<MeshRenderer>().sharedMaterial = Mat("Terrain", Color.white);
         c.detailedMap = land.GetComponent<LowPolyEditor>();
-        c.detailedMap.selectionMaterial = SceneKit.NewMaterial();
+        c.detailedMap.selectionMaterial = K.NewMaterial();
 
-        c.errorText = SceneKit.Text("errorText", ui);
-        c.successText = SceneKit.Text("successText", ui);
-        c.mapNameDisplay = SceneKit.Text("mapNameDisplay", ui);
-        c.shareCode = SceneKit.Input("shareCode", ui);
-        var bar = SceneKit.Panel("Menu", ui).transform;
+        c.errorText = K.Text("errorText", ui);
+        c.successText = K.Text("successText", ui);
+        c.mapNameDisplay = K.Text("mapNameDisplay", ui);
+        c.shareCode = K.Input("shareCode", ui);
+        var bar = K.Panel("Menu", ui).transform;
         Btn(bar, "NewButton", () => c.showCreatePanel(false), "new_map");
         Btn(bar, "LoadButton", c.showLoadingPanel, "load");
         Btn(bar, "SaveButton", () => c.saveMap(false), "save");
@@ -48,10 +49,10 @@ public static class MapEditorScene
         c.objectTool = Tool(bar, "ObjectsButton", c.useObjectTool, "objects", "objectTool");
 
         c.loadingPanel = Panel("loadingPanel", ui);
-        c.mapEntryList = SceneKit.Obj("mapEntryList", c.loadingPanel).transform;
+        c.mapEntryList = K.Obj("mapEntryList", c.loadingPanel).transform;
         Btn(c.loadingPanel, "CloseButton", c.hideLoadingPanel, "close");
-        c.mapEntryToLoad = SceneKit.Prefab("MapEntry", typeof(Image));
-        SceneKit.Text("Name", c.mapEntryToLoad.transform);
+        c.mapEntryToLoad = K.Prefab("MapEntry", typeof(Image));
+        K.Text("Name", c.mapEntryToLoad.transform);
         Btn(c.mapEntryToLoad.transform, "LoadButton", null, "load");
         Btn(c.mapEntryToLoad.transform, "DeleteButton", null, "delete");
         c.savingPanel = Dialog(ui, "savingPanel", "map_exists", () => c.saveMap(true), c.hideSavingPanel);
@@ -63,7 +64,7 @@ public static class MapEditorScene
         Btn(c.pausePanel, "MainMenuButton", c.goToMainMenu, "main_menu");
 
         var p = c.createPanel = Panel("createPanel", ui);
-        InputField In(string name) => SceneKit.Input(name, p);
+        InputField In(string name) => K.Input(name, p);
         c.mapNameField = In("mapNameField");
         c.widthSlider = Whole("widthSlider", p, 50, 21, c.updatedCreateMapValues);
         c.heightSlider = Whole("heightSlider", p, 50, 21, c.updatedCreateMapValues);
@@ -77,21 +78,15 @@ public static class MapEditorScene
         Btn(c.shareConfirm, "CancelButton", c.hideSharePanel, "cancel");
         c.shareInProgress = Panel("shareInProgress", p);
         c.shareCompleted = Panel("shareCompleted", p);
-        SceneKit.Input("Code", c.shareCompleted);
+        K.Input("Code", c.shareCompleted);
         Btn(c.shareCompleted, "CloseButton", c.hideSharePanel, "close");
 
-        var objects = SceneKit.Obj<MapObjects>("MapObjects");
+        var objects = K.Obj<MapObjects>("MapObjects");
         objects.skyboxes = Array.ConvertAll(new[] { "Day", "Clouds", "Dusk", "Night" }, n => Mat("Sky" + n, Color.gray));
         sky.material = objects.skyboxes[1];
         p = c.mapSettingsPanel = Panel("mapSettingsPanel", ui);
-        c.editMapNameField = In("editMapNameField");
-        c.maxEnergy = In("maxEnergy");
-        c.energyPerRound = In("energyPerRound");
-        c.maxBuildCredits = In("maxBuildCredits");
-        c.buildCreditsPerRound = In("buildCreditsPerRound");
-        c.cardStartAmount = In("cardStartAmount");
-        c.maxCardsInHand = In("maxCardsInHand");
-        c.drawCardsPerRound = In("drawCardsPerRound");
+        foreach (var n in new[] { "editMapNameField", "maxEnergy", "energyPerRound", "maxBuildCredits", "buildCreditsPerRound", "cardStartAmount", "maxCardsInHand", "drawCardsPerRound" })
+            typeof(MapEditorController).GetField(n).SetValue(c, In(n));
         c.maxSpawnGems = Whole("maxSpawnGems", p, 30, 10, null);
         for (int i = 0; i < objects.skyboxes.Length; i++)
         {
@@ -103,7 +98,7 @@ public static class MapEditorScene
         foreach (PlatformState state in Enum.GetValues(typeof(PlatformState)))
         {
             string s = state.ToString();
-            var b = SceneKit.Button(s, p, s);
+            var b = K.Button(s, p, s);
             var pb = b.gameObject.AddComponent<PlayerButton>();
             pb.buttonState = state;
             pb.player_num = s.Length > 1 && char.IsDigit(s[1]) ? s[1] - '0' : 0;
@@ -118,51 +113,39 @@ public static class MapEditorScene
 
         p = c.objectToolPanel = Panel("objectToolPanel", ui);
         var kinds = Enum.GetNames(typeof(Kind));
-        objects.categoryDropdown = SceneKit.Dropdown("categoryDropdown", p, kinds, objects.ChangeFilterCategory);
-        for (int i = 0; i < kinds.Length; i++)
-        {
-            var icon = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
-            icon.name = kinds[i];
-            objects.categoryDropdown.options[i].image = icon;
-        }
-        objects.canvas_parent = SceneKit.Obj("Catalogue", p).transform;
-        SceneKit.Translate(SceneKit.Toggle("Colorize", p, "", false, objects.setColorize).GetComponentInChildren<Text>(true), "colorize");
+        objects.categoryDropdown = K.Dropdown("categoryDropdown", p, kinds, objects.ChangeFilterCategory);
+        for (int i = 0; i < kinds.Length; i++) objects.categoryDropdown.options[i].image = K.NewSprite(kinds[i]);
+        objects.canvas_parent = K.Obj("Catalogue", p).transform;
+        K.Toggle("Colorize", p, "colorize", false, objects.setColorize);
         c.valueR = Whole("valueR", p, 255, 255, c.updateColor);
         c.valueG = Whole("valueG", p, 255, 255, c.updateColor);
         c.valueB = Whole("valueB", p, 255, 255, c.updateColor);
-        c.displayColor = SceneKit.Image("displayColor", p, Color.white);
-        objects.objects = new[]
-        {
-            Item("House", Kind.BUILDING, "Stone"), Item("Tower", Kind.BUILDING, "Stone"),
-            Item("Wall", Kind.WALL, "Stone"), Item("Fence", Kind.WALL, "Wood"),
-            Item("Ship", Kind.SHIPS, "Wood", "Wool"), Item("Boat", Kind.SHIPS, "Wood"),
-            Item("Tree", Kind.NATURE, "Leaves"), Item("Rock", Kind.NATURE, "Stone"),
-        };
+        c.displayColor = K.Image("displayColor", p, Color.white);
+        objects.objects = Catalogue();
         go.SetActive(true);
     }
 
     static Material Mat(string name, Color color)
     {
-        var m = SceneKit.NewMaterial();
-        m.name = name;
+        var m = K.NewMaterial(name);
         m.color = color;
         return m;
     }
 
-    static Transform Panel(string name, Transform parent) => SceneKit.Panel(name, parent, false).transform;
+    static Transform Panel(string name, Transform parent) => K.Panel(name, parent, false).transform;
 
-    static void Btn(Transform parent, string name, UnityAction onClick, string key) => SceneKit.Button(name, parent, "", onClick, key);
+    static void Btn(Transform parent, string name, UnityAction onClick, string key) => K.Button(name, parent, "", onClick, key);
 
     static Transform Tool(Transform parent, string name, UnityAction onClick, string key, string marker)
     {
-        var b = SceneKit.Button(name, parent, "", onClick, key);
-        return SceneKit.Image(marker, b.transform, Color.yellow).transform;
+        var b = K.Button(name, parent, "", onClick, key);
+        return K.Image(marker, b.transform, Color.yellow).transform;
     }
 
     static Transform Dialog(Transform parent, string name, string key, UnityAction yes, UnityAction no)
     {
         var panel = Panel(name, parent);
-        SceneKit.Text("Text", panel, "", key);
+        K.Text("Text", panel, "", key);
         Btn(panel, "YesButton", yes, "yes");
         Btn(panel, "NoButton", no, "no");
         return panel;
@@ -170,15 +153,23 @@ public static class MapEditorScene
 
     static Slider Whole(string name, Transform parent, float max, float value, UnityAction changed)
     {
-        var s = SceneKit.Slider(name, parent, 0, max, value, changed == null ? null : v => changed());
+        var s = K.Slider(name, parent, 0, max, value, changed == null ? null : v => changed());
         s.wholeNumbers = true;
         return s;
     }
 
-    // A catalogue entry: a box-shaped model with its materials.
+    // The objects one may place (the game scene has the same): box-shaped models with their materials.
+    public static MapObjects.MapObjectElement[] Catalogue() => new[]
+    {
+        Item("House", Kind.BUILDING, "Stone"), Item("Tower", Kind.BUILDING, "Stone"),
+        Item("Wall", Kind.WALL, "Stone"), Item("Fence", Kind.WALL, "Wood"),
+        Item("Ship", Kind.SHIPS, "Wood", "Wool"), Item("Boat", Kind.SHIPS, "Wood"),
+        Item("Tree", Kind.NATURE, "Leaves"), Item("Rock", Kind.NATURE, "Stone"),
+    };
+
     static MapObjects.MapObjectElement Item(string name, Kind kind, params string[] materials)
     {
-        var model = SceneKit.Prefab(name, typeof(MeshFilter), typeof(MeshRenderer));
+        var model = K.Prefab(name, typeof(MeshFilter), typeof(MeshRenderer));
         var cube = GameObject.CreatePrimitive(PrimitiveType.Cube);
         model.GetComponent<MeshFilter>().sharedMesh = cube.GetComponent<MeshFilter>().sharedMesh;
         UnityEngine.Object.DestroyImmediate(cube);

@@ -34,8 +34,7 @@ public static class MenuScene
         unit.crown.SetActive(false);
         unit.moveableMarker.SetActive(false);
         mm.playerUnitPrefab = unit.gameObject;
-        mm.nonSteamProfileImage = Sprite.Create(new Texture2D(4, 4), new Rect(0, 0, 4, 4), Vector2.one / 2);
-        mm.nonSteamProfileImage.name = "nonSteamProfileImage";
+        mm.nonSteamProfileImage = K.NewSprite("nonSteamProfileImage");
         mm.profileImage = K.Obj<Image>("Profile", main);
         mm.username_field = K.Input("Username", main, "", _ => mm.setUsername(mm.username_field));
         mm.logged_in_text = K.Text("LoggedIn", main);
@@ -61,12 +60,7 @@ public static class MenuScene
         mm.serverEntryPrefab = entry.gameObject;
 
         var dm = deck.gameObject.AddComponent<DeckManager>();
-        Toggle Tog(string n)
-        {
-            var t = K.Toggle(n, deck, "", true, _ => dm.FilterCards());
-            K.Translate(t.GetComponentInChildren<Text>(true), n.ToLower());
-            return t;
-        }
+        Toggle Tog(string n) => K.Toggle(n, deck, n.ToLower(), true, _ => dm.FilterCards());
         dm.monsterToggle = Tog("Monsters");
         dm.heroToggle = Tog("Heroes");
         dm.magicToggle = Tog("Magic");
@@ -159,8 +153,7 @@ public static class MenuScene
     static GameObject Shape(GameObject go, string material)
     {
         go.AddComponent<MeshFilter>();
-        go.AddComponent<MeshRenderer>().sharedMaterial = K.NewMaterial();
-        go.GetComponent<MeshRenderer>().sharedMaterial.name = material;
+        go.AddComponent<MeshRenderer>().sharedMaterial = K.NewMaterial(material);
         return go;
     }
 

@@ -14,15 +14,7 @@ public static class Scenes
         PlayerLoop.RegisterScene("mapeditor", MapEditorScene.Build);
         PlayerLoop.RegisterScene("tutorial", () => { });
         PlayerLoop.RegisterScene("development", () => { });
-        Resources.Register("LoadingIndicator", LoadingIndicatorPrefab());
-    }
-
-    // The spinning wheel CustomSceneManager puts on its loading screen.
-    static GameObject LoadingIndicatorPrefab()
-    {
-        var go = SceneKit.Prefab("LoadingIndicator");
-        SceneKit.Add<UnityEngine.UI.Image>(go);
-        go.AddComponent<LoadingIndicator>();
-        return go;
+        // The spinning wheel CustomSceneManager puts on its loading screen.
+        Resources.Register("LoadingIndicator", SceneKit.Prefab("LoadingIndicator", typeof(UnityEngine.UI.Image), typeof(LoadingIndicator)));
     }
 }

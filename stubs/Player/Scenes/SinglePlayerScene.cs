@@ -1,31 +1,32 @@
 // Stand-in for the game's "singleplayer" scene file: its objects as the scene holds them.
 using UnityEngine;
 using UnityEngine.UI;
+using K = SceneKit;
 
 public static class SinglePlayerScene
 {
     public static void Build()
     {
-        var canvas = SceneKit.Canvas().transform;
-        new GameObject("CardManager").AddComponent<CardManager>();
+        var canvas = K.Canvas().transform;
+        K.Obj<CardManager>("CardManager");
 
-        var cam = SceneKit.MainCamera(new Vector3(0, 15, -12), new Vector3(50, 0, 0));
+        var cam = K.MainCamera(new Vector3(0, 15, -12), new Vector3(50, 0, 0));
         var lsc = cam.gameObject.AddComponent<LevelSelectCamera>();
-        lsc.requiredOnScreen = SceneKit.Obj("requiredOnScreen", cam.transform).transform;
+        lsc.requiredOnScreen = K.Obj("requiredOnScreen", cam.transform).transform;
         lsc.requiredOnScreen.localPosition = new Vector3(-10, 0, 20);
-        var panel = SceneKit.Panel("EnemyPanel", canvas).gameObject;
-        lsc.enemy_image = SceneKit.Obj<Image>("enemy_image", panel.transform);
-        lsc.enemy_name = SceneKit.Text("enemy_name", panel.transform);
-        lsc.enemy_text = SceneKit.Text("enemy_text", panel.transform);
-        lsc.start_button = SceneKit.Button("start_button", panel.transform, "Start", null, "start");
+        var panel = K.Panel("EnemyPanel", canvas).gameObject;
+        lsc.enemy_image = K.Obj<Image>("enemy_image", panel.transform);
+        lsc.enemy_name = K.Text("enemy_name", panel.transform);
+        lsc.enemy_text = K.Text("enemy_text", panel.transform);
+        lsc.start_button = K.Button("start_button", panel.transform, "Start", null, "start");
         var bs = lsc.start_button.gameObject.AddComponent<ButtonStart>();
         lsc.start_button.onClick.AddListener(bs.onClick);
-        SceneKit.Button("close", panel.transform, "X", lsc.closeEnemy);
+        K.Button("close", panel.transform, "X", lsc.closeEnemy);
         panel.SetActive(false);
         panel.AddComponent<LeanTweenWrapper>().time = 0.3f;
-        SceneKit.Button("Back", canvas, "Back", lsc.returnToMenu, "back");
-        var loading = SceneKit.Panel("LoadingPanel", canvas).gameObject;
-        SceneKit.Text("Text", loading.transform, "Loading...");
+        K.Button("Back", canvas, "Back", lsc.returnToMenu, "back");
+        var loading = K.Panel("LoadingPanel", canvas).gameObject;
+        K.Text("Text", loading.transform, "Loading...");
 
         var root = new GameObject("singleplayer");
         var w1 = World(root.transform, "World1", 0);
@@ -49,17 +50,17 @@ public static class SinglePlayerScene
     // A world with its camera mount and the ButtonConnector that holds its buttons; returns the connector.
     static Transform World(Transform root, string name, float x)
     {
-        var world = SceneKit.Obj(name, root).transform;
+        var world = K.Obj(name, root).transform;
         world.position = new Vector3(x, 0, 0);
-        var mount = SceneKit.Obj("CamMount", world).transform;
+        var mount = K.Obj("CamMount", world).transform;
         mount.localPosition = new Vector3(0, 15, -12);
         mount.localEulerAngles = new Vector3(50, 0, 0);
-        var levels = SceneKit.Obj("Levels", world);
+        var levels = K.Obj("Levels", world);
         var line = levels.AddComponent<LineRenderer>();
-        line.material = SceneKit.NewMaterial();
+        line.material = K.NewMaterial();
         line.startWidth = line.endWidth = 0.3f;
         var con = levels.AddComponent<ButtonConnector>();
-        con.selector = SceneKit.Obj("Selector", levels.transform, typeof(MeshFilter), typeof(MeshRenderer));
+        con.selector = K.Obj("Selector", levels.transform, typeof(MeshFilter), typeof(MeshRenderer));
         return levels.transform;
     }
 
@@ -75,8 +76,8 @@ public static class SinglePlayerScene
     static LevelButton Level(Transform con, string level, float x, float z, LevelButton require, int card, bool boss = false)
     {
         var go = Cube(con, level, x, z);
-        SceneKit.Obj<TextMesh>("Label", go.transform);
-        SceneKit.Obj<SpriteRenderer>("Card", go.transform).transform.localPosition = new Vector3(0, 0.6f, 0);
+        K.Obj<TextMesh>("Label", go.transform);
+        K.Obj<SpriteRenderer>("Card", go.transform).transform.localPosition = new Vector3(0, 0.6f, 0);
         var b = go.AddComponent<LevelButton>();
         b.level = level;
         b.requireButton = require;
