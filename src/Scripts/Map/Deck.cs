@@ -38,8 +38,8 @@ public class Deck
             }
             deck.cards.Add(card);
 
-            //The deck shows its hero card, or its first card if it has none
-            if (deck.cards.Count == 1 || isHero(card.card_id) && !isHero(deck.hero_card))
+            //The deck shows its hero card; DeckManager falls back to card 0 for a deck without one
+            if (deck.hero_card < 0 && isHero(card.card_id))
             {
                 deck.hero_card = card.card_id;
             }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
@@ -78,10 +77,6 @@ public class PlayerUnit : MonoBehaviour
             if (field != null && field.FieldType == typeof(int))
             {
                 field.SetValue(card, value.Value);
-            }
-            else if (field != null && field.FieldType.IsEnum)
-            {
-                field.SetValue(card, Enum.ToObject(field.FieldType, value.Value));
             }
         }
         return card;
