@@ -2,38 +2,24 @@ using System;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static GameRun;
 
 public class GameLobbyTests
 {
-    const string Me = "playerid\t7", Asked = "expect requestpackdata", L = "Canvas/Lobby/", Sync = "send GameMenuController selectedDeckIndexChanged 0";
+    const string Me = "playerid\t7", Asked = "expect requestpackdata", L = "Canvas/Lobby/";
     static readonly Color32 Red = Color.red, Blue = Color.blue, White = Color.white, Grey = Color.gray, Black = Color.black;
 
     // The Player joins a game server the master starts with this script.
-    static GameRun Join(Action prepare, params string[] script)
+    static GameRun Join(Action prepare, params string[] script) => GameRun.Join(script, f =>
     {
-        var run = new GameRun("game", script, f =>
-        {
-            foreach (var (id, card) in new[] { (0, "Recruit\ncard_type = HERO"), (1, "Knight\ncard_type = HERO"), (2, "Drake\ncard_type = MONSTER") })
-            {
-                Directory.CreateDirectory("data/" + id);
-                File.WriteAllText("data/" + id + "/data.ini", "[data]\nname = " + card + "\nattack_angles = BOTH\nmovement_angles = BOTH\ndefense = 5\n");
-                File.WriteAllBytes("data/" + id + "/monster.png", new Texture2D(2, 2).EncodeToPNG());
-            }
-            prepare?.Invoke();
-        });
-        var master = new TcpSocket("127.0.0.1", run.Server.MasterPort);
-        master.writeLine("Test\tpvp");
-        run.Do("send NetworkController JoinServer 127.0.0.1 " + master.readLine().Split(':')[1], "wait 0.8");
-        master.close();
-        return run;
-    }
+        foreach (var (id, card) in new[] { (0, "Recruit\ncard_type = HERO"), (1, "Knight\ncard_type = HERO"), (2, "Drake\ncard_type = MONSTER") })
+            Card(id, "name = " + card + "\nattack_angles = BOTH\nmovement_angles = BOTH\ndefense = 5");
+        prepare?.Invoke();
+    });
 
-    static T Get<T>(string path) => GameRun.Find(path).GetComponent<T>();
-    static string Text(string path) => Get<Text>(path).text;
-    static bool On(string path) => GameRun.Find(path).activeInHierarchy;
+    static T Get<T>(string path) => Find(path).GetComponent<T>();
     static string[] Sent(GameRun run, string command) => run.Server.Packets(command).Last().Params;
     static Color32 Pixel(Sprite s, int x, int y) => s.texture.GetPixel(x, y);
     static string Png(int w) => Convert.ToBase64String(new Texture2D(w, 2).EncodeToPNG());
@@ -42,9 +28,9 @@ public class GameLobbyTests
     public void PacketsAreHandledOnceTheJoinHasLoadedTheGameScene()
     {
         using var run = Join(null, Me, Asked, "chat\tWelcome", "chat\tBob\thi");
-        Assert.Equal(("game", 7), (SceneManager.GetActiveScene().name, ClientController.current.player_id));
+        Assert.Equal(("game", 7), (Scene, ClientController.current.player_id));
         Assert.Single(run.Server.Packets("requestpackdata"));
-        var lines = GameRun.Find("Canvas/Chat/Messages").GetComponentsInChildren<Text>();
+        var lines = Find("Canvas/Chat/Messages").GetComponentsInChildren<Text>();
         Assert.Equal(new[] { "Welcome", "Bob: hi" }, lines.Select(t => t.text));
         Assert.Equal(Color.blue, lines[0].color);
     }
@@ -96,16 +82,16 @@ public class GameLobbyTests
         Assert.Equal((2, 1, Vector3.zero, new Vector3(4, 0, 4), 1, 7), (one.playerPlatforms.Length, one.additionalPlatforms.Length, one.kingPlatform.transform.position,
             mm.players[1].kingPlatform.transform.position, mm.gamePlatforms.Length, mm.map_layout.Count));
         Assert.Equal(3.5f, Vector3.Distance(one.camMount.position, Vector3.up * 3), 3);
-        var bases = GameRun.Find("MapManager/Map/CaptureBases").GetComponentsInChildren<Platform>();
+        var bases = Find("MapManager/Map/CaptureBases").GetComponentsInChildren<Platform>();
         Assert.Equal(new[] { Color.white, Color.blue }, bases.Select(b => b.GetComponentInChildren<SpriteRenderer>().color));
-        var spawned = GameRun.Find("MapObjects/Spawned").transform;
+        var spawned = Find("MapObjects/Spawned").transform;
         Assert.Equal(new[] { "Platform(Clone)", "TREE", "SHIP" }, spawned.Cast<Transform>().Select(t => t.name));
         Assert.Equal((new Vector3(3, 0, 1), Color.red), (spawned.Find("SHIP").position, spawned.Find("SHIP").GetComponent<MeshRenderer>().materials[1].color));
         Assert.Equal(6, mm.polyMap.GetComponent<MeshFilter>().sharedMesh.vertexCount);
         Assert.Equal(MapObjects.current.skyboxes[2], Camera.main.GetComponent<Skybox>().material);
-        run.Do(Sync, "wait 0.5");
+        run.Pass();
         Assert.Equal((new Vector3(1, 0, 0), false), (mm.players[1].kingPlatform.transform.position, mm.polyMap.gameObject.activeSelf));
-        run.Do(Sync, "wait 0.5");
+        run.Pass();
         Assert.True(On("MapManager/DefaultMap") && !On("MapManager/Map") && mm.map_layout.Count == 49);
     }
 
@@ -141,6 +127,6 @@ public class GameLobbyTests
     {
         using var run = Join(null, Me, Asked, "chat\thello");
         run.Do("click " + L + "LeaveButton", "wait 1");
-        Assert.Equal(("menu", null, 0), (SceneManager.GetActiveScene().name, NetworkController.current.gamesocket, run.Server.Games.Last().Players));
+        Assert.Equal(("menu", null, 0), (Scene, NetworkController.current.gamesocket, run.Server.Games.Last().Players));
     }
 }

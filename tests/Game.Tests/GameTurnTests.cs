@@ -1,9 +1,9 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using Xunit;
+using static GameRun;
 
 public class GameTurnTests
 {
@@ -19,24 +19,13 @@ public class GameTurnTests
     static GameRun Join(bool map, params string[] script)
     {
         var start = new[] { "playerid\t1", "expect requestpackdata", "clientlist\t1\\t0\\tMe\\t0\\t0\\t1\\tFalse\t2\\t0\\tFoe\\t1\\t1\\t1\\tFalse\t3\\t0\\tMate\\t0\\t2\\t1\\tFalse" };
-        var run = new GameRun("game", start.Concat(map ? new[] { Map, "wait 0.3" } : new string[0]).Append("startgame\t3").Concat(script).ToArray(), f =>
+        return GameRun.Join(start.Concat(map ? new[] { Map, "wait 0.3" } : new string[0]).Append("startgame\t3").Concat(script).ToArray(), f =>
         {
             for (int i = 0; i < Cards.Length; i++)
-            {
-                Directory.CreateDirectory("data/" + i);
-                File.WriteAllLines("data/" + i + "/data.ini", Cards[i].Split(' ').Select((v, k) => Keys[k] + " = " + v).Prepend("[data]"));
-                File.WriteAllBytes("data/" + i + "/monster.png", ServerStandIn.Png.Blank(2, 2, 0x8040C0FF));
-            }
+                Card(i, string.Join("\n", Cards[i].Split(' ').Select((v, k) => Keys[k] + " = " + v)));
         });
-        var master = new TcpSocket("127.0.0.1", run.Server.MasterPort);
-        master.writeLine("Test\tpvp");
-        string port = master.readLine().Split(':')[1];
-        master.close();
-        run.Do("send NetworkController JoinServer 127.0.0.1 " + port, "wait 1");
-        return run;
     }
 
-    static void Pass(GameRun run, string wait = "0.5") => run.Do("send GameMenuController selectedDeckIndexChanged 0", "wait " + wait);
     static string V(int x, int z) => "(" + x + ".00, " + z + ".00)";
     static string Unit(int x, int z, int card, int owner, bool main = false) => "spawnunit\t" + V(x, z) + "\t" + main + "\t" + card + "\t" + owner;
     static Platform Plat(int x, int z) => MapManager.current.map_layout[new Vector2(x, z)];
@@ -44,9 +33,6 @@ public class GameTurnTests
     static string PathOf(Transform t) => (t.parent == null ? "" : PathOf(t.parent) + "/") + t.name
         + (t.parent == null ? "" : "#" + (t.parent.Cast<Transform>().Where(c => c.name == t.name).ToList().IndexOf(t) + 1));
     static string At(int x, int z, string below = "/PlayerUnit(Clone)") => PathOf(Plat(x, z).transform) + below;
-    static string Text(string path) => GameRun.Find(path).GetComponent<Text>().text;
-    static bool On(string path) => GameRun.Find(path).activeInHierarchy;
-    static string Misc(string key, params object[] args) => string.Format(Translator.getMiscTranslation(key), args);
     static bool Plate(int x, int z) => Plat(x, z).GetComponentInChildren<SummonParticle>() != null;
     static Vector2[] Marked() => Object.FindObjectsOfType<AttackMarker>().Select(m => new Vector2(m.transform.position.x, m.transform.position.z)).OrderBy(v => v.x).ToArray();
 
@@ -56,15 +42,15 @@ public class GameTurnTests
         using var run = Join(true, Unit(-3, -3, 0, 0, true), Unit(3, 3, 0, 1, true), "setenergy\t3", "setmaxenergy\t5", "setblocks\t2", "setmaxblocks\t4",
             "setspawngems\t3", "setmaxspawngems\t6", "synccards\t1\t2\t3", "toomuchcardsinhand\t2", "usedcard\tFoe\t3\t" + V(0, 0), Gate,
             Me, "setround\t2", "setphase\tPLAN_PHASE_1", Gate, Foe, "setphase\tPLAN_PHASE_2", Gate, Me, "setphase\tDRAW_PHASE");
-        var icons = GameRun.Find(G + "GemBar/Icons").GetComponentsInChildren<ToggleIcon>();
+        var icons = Find(G + "GemBar/Icons").GetComponentsInChildren<ToggleIcon>();
         Assert.Equal(("3 / 5", "2 / 4", 6, 3), (Text(G + "EnergyBar/Text"), Text(G + "BuildCredits/Text"), icons.Length, icons.Count(i => i.active.gameObject.activeSelf)));
-        Assert.Equal(new[] { "Knight", "Ghost", "Fireball" }, GameRun.Find(G + "Hand").GetComponentsInChildren<CardObjectInMenu>().Select(c => c.cardName.text));
+        Assert.Equal(new[] { "Knight", "Ghost", "Fireball" }, Find(G + "Hand").GetComponentsInChildren<CardObjectInMenu>().Select(c => c.cardName.text));
         Assert.True(On("Canvas/DropCardPanel"));
         Assert.Equal(Misc("card_hand_limit_reached.single", 1), Text("Canvas/DropCardPanel/Text"));
         Assert.Single(GameMenuController.current.removeAtRound);
 
-        Pass(run);
-        Assert.Equal(("Me", Color.red, Translator.getTranslationSection("phases", "plan_phase_1")), (Text(G + "Title"), GameRun.Find(G + "Title").GetComponent<Text>().color, Text(G + "Subtitle")));
+        run.Pass();
+        Assert.Equal(("Me", Color.red, Translator.getTranslationSection("phases", "plan_phase_1")), (Text(G + "Title"), Find(G + "Title").GetComponent<Text>().color, Text(G + "Subtitle")));
         Assert.False(On("Canvas/DropCardPanel"));
         Assert.Empty(GameMenuController.current.removeAtRound);
         Assert.True(Plat(-2, -2).gameObject.activeSelf && Plat(-1, -3).gameObject.activeSelf && !Plat(-2, -1).gameObject.activeSelf);
@@ -72,11 +58,11 @@ public class GameTurnTests
         Assert.Equal(new[] { false, true, true, true, false }, new[] { Plate(-3, -3), Plate(-2, -3), Plate(-3, -2), Plate(1, -1), Plate(1, 1) });
         Assert.True(U(-3, -3).moveableMarker.activeSelf && !U(3, 3).moveableMarker.activeSelf);
 
-        Pass(run);
-        Assert.Equal(("Foe", Color.blue), (Text(G + "Title"), GameRun.Find(G + "Title").GetComponent<Text>().color));
+        run.Pass();
+        Assert.Equal(("Foe", Color.blue), (Text(G + "Title"), Find(G + "Title").GetComponent<Text>().color));
         Assert.False(Plat(-2, -2).gameObject.activeSelf || Plate(-2, -3) || U(-3, -3).moveableMarker.activeSelf);
 
-        Pass(run);
+        run.Pass();
         Assert.Empty(run.Server.Packets("nextturn"));
         run.Do("wait 0.8");
         Assert.Single(run.Server.Packets("nextturn"));
@@ -111,13 +97,13 @@ public class GameTurnTests
         Assert.True(arrow.bodyObject.activeSelf && arrow.target_pos == new Vector2(-1, -2) && arrow.root_pos == new Vector2(-1, -3));
         run.Do("click " + At(-1, -2, "/PlayerUnit(Clone)/AttackMarker(Clone)"), "wait 0.3");
         Assert.Equal(new[] { V(-1, -3), V(-1, -2) }, run.Server.Packets("attackunit").Single().Params);
-        Assert.Equal(CardManager.current.all_cards[1].MonsterImage, GameRun.Find("AttackEffect(Clone)/Monster").GetComponent<SpriteRenderer>().sprite);
+        Assert.Equal(CardManager.current.all_cards[1].MonsterImage, Find("AttackEffect(Clone)/Monster").GetComponent<SpriteRenderer>().sprite);
         Assert.Equal((2, 2), (U(-1, -2).health, (int)U(-1, -3).canMoveIn));
         run.Do("mouse " + At(-1, -2) + " 1");
         Assert.Equal(("7", "2/4"), (info.attack.text, info.defense.text));
 
-        Pass(run);
-        var dying = GameRun.Find("DyingUnit(Clone)").transform;
+        run.Pass();
+        var dying = Find("DyingUnit(Clone)").transform;
         Assert.Equal(CardManager.current.all_cards[1].MonsterImage, dying.Find("Monster").GetComponent<SpriteRenderer>().sprite);
         Assert.Equal(Color.blue, dying.Find("TeamColor").GetComponent<MeshRenderer>().material.GetColor("_Color1"));
         Assert.True(U(-1, -2) == null && U(3, 3) == null && U(-1, -3) != null);
@@ -135,11 +121,11 @@ public class GameTurnTests
         Assert.True(built.isBuilt && built.transform.localPosition.y > -0.3f && built.GetComponent<MeshRenderer>().sharedMaterial == MapManager.current.dirtMaterial);
         Assert.True(Plat(-2, -1).gameObject.activeSelf && Plat(-2, -1).GetComponent<MeshRenderer>().sharedMaterial == MapManager.current.wireMaterial);
 
-        Pass(run);
-        run.Do("wait 0.5");
+        run.Pass("1");
         Assert.True(!built.isBuilt && built.gameObject.activeSelf && built.transform.localPosition.y < -0.3f);
         foreach (var (z, c) in new[] { (1, Color.blue), (-1, Color.white) })
             Assert.Equal((c, c), (Plat(1, z).GetComponent<MeshRenderer>().materials[0].color, Plat(1, z).GetComponentInChildren<SpriteRenderer>().color));
+        run.Player.Pace = false;
         run.Do("wait 4.3");
         Assert.False(built.gameObject.activeSelf);
         Assert.DoesNotContain("Exception", run.Output.ToString());
@@ -152,12 +138,12 @@ public class GameTurnTests
             "trapactivated\tFoe\t4\t" + V(0, 1), "removecardeffect\t" + V(1, 0), Gate, "setround\t2");
         var gm = GameMenuController.current;
         Assert.Equal(Misc("summon_message_monster", "Foe", "Knight"), Text("Canvas/Notification/text"));
-        Assert.Equal(CardManager.current.all_cards[1].MonsterImage, GameRun.Find("Canvas/Notification/image").GetComponent<Image>().sprite);
+        Assert.Equal(CardManager.current.all_cards[1].MonsterImage, Find("Canvas/Notification/image").GetComponent<Image>().sprite);
         run.Do("mouse Canvas/Notification 0");
         Assert.True(On("Canvas/CardPreview"));
         Assert.Equal("Knight", Text("Canvas/CardPreview/cardName"));
 
-        Pass(run);
+        run.Pass();
         Assert.Equal(Misc("summon_message_effect", "Foe", "Fireball"), Text("Canvas/Notification/text"));
         var magic = gm.removeAtRound.Keys.Single();
         Assert.Equal((Vector3.zero, "1", CardManager.current.all_cards[3].MonsterImage),
@@ -165,12 +151,12 @@ public class GameTurnTests
         var trap = gm.trap_effects.Single();
         Assert.Equal((new Vector2(1, 0), new Vector3(1, 0, 0), ""), (trap.Value, trap.Key.transform.position, trap.Key.GetComponentInChildren<TextMesh>().text));
 
-        Pass(run);
+        run.Pass();
         Assert.Equal(Misc("trap_triggered", "Pit", "Foe"), Text("Canvas/Notification/text"));
         Assert.True(trap.Key == null && gm.trap_effects.Count == 0);
         Assert.Contains(gm.removeAtRound.Keys, g => g.transform.position == new Vector3(0, 0, 1));
 
-        Pass(run);
+        run.Pass();
         Assert.True(magic == null && gm.removeAtRound.Count == 0);
     }
 
@@ -179,12 +165,12 @@ public class GameTurnTests
     {
         using var run = Join(false, Unit(-3, -3, 0, 0, true), Unit(3, 3, 0, 1, true), "synccards\t1\t2", "reaction\t1\tgg", Gate,
             "youlost", "givecredits\t25", "showunlock\t2\t0\t1", "end_win\tMe", Gate, "end_draw");
-        var bubble = GameRun.Find("ReactionBubble(Clone)");
+        var bubble = Find("ReactionBubble(Clone)");
         Assert.Equal(("Good game!", U(3, 3).transform.position + Vector3.up), (bubble.GetComponentInChildren<TextMeshProUGUI>().text, bubble.transform.position));
         run.Do("click " + G + "ChatButton");
         Assert.False(On("Canvas/Chat"));
 
-        Pass(run, "0.8");
+        run.Pass("0.8");
         Assert.Empty(ClientController.current.cards);
         Assert.False(On(G + "Hand") || On(G + "BuildCredits") || On(G + "EnergyBar") || On("Canvas/GamePanel"));
         Assert.Equal("+ 25", Text("Canvas/ReceivedCoins/Text"));
@@ -192,9 +178,10 @@ public class GameTurnTests
         Assert.True(On("Canvas/EndPanel/Win") && On("Canvas/Chat") && On("Canvas/ReceivedCoins") && On("Canvas/UnlockPanel"));
         Assert.Equal(Misc("game_end_win", "Me"), Text("Canvas/EndPanel/Message"));
 
-        Pass(run, "0.8");
+        run.Pass("0.8");
         Assert.False(On("Canvas/EndPanel/Win"));
         Assert.Equal(Misc("game_end_draw"), Text("Canvas/EndPanel/Message"));
+        run.Player.Pace = false;
         run.Do("wait 3");
         Assert.True(bubble == null);
     }
@@ -210,7 +197,7 @@ public class GameTurnTests
         run.Do("click " + At(2, 0, "/PlayerUnit(Clone)/AttackMarker(Clone)"), "click " + At(0, 0));
         Assert.Equal(new[] { V(0, 0), V(2, 0) }, run.Server.Packets("attackunit").Single().Params);
         Assert.Equal(new[] { new Vector2(0, 2) }, Marked());
-        Pass(run);
+        run.Pass();
         run.Do("click " + At(0, 0));
         Assert.Equal(2, Marked().Length);
     }

@@ -5,6 +5,7 @@ using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static GameRun;
 
 public class MapEditorTests
 {
@@ -12,15 +13,10 @@ public class MapEditorTests
     static string P(int i) => "mapHolder/Platform(Clone)#" + i; // 3 x 3: #1 is -1,-1, #2 -1,0 ... #9 1,1
     static string Mouse(int b, params int[] ps) => "mouse " + P(ps[0]) + " " + b + (ps.Length > 1 ? " 0.04 " + string.Join(" ", ps.Skip(1).Select(P)) : "");
     static string Tool(string state) => "click mapToolPanel/" + state;
-    static EditorPlatform Plat(int i) => GameRun.Find(P(i)).GetComponent<EditorPlatform>();
-    static bool Shown(string path) => GameRun.Find(path).activeInHierarchy;
-    static string Field(string path) => GameRun.Find(path).GetComponent<InputField>().text;
+    static EditorPlatform Plat(int i) => Find(P(i)).GetComponent<EditorPlatform>();
+    static string Field(string path) => Find(path).GetComponent<InputField>().text;
     static string Rgb(Color c) => ColorUtility.ToHtmlStringRGB(c);
     static void Near(Vector3 a, Vector3 b) => Assert.True(Vector3.Distance(a, b) < 1e-4f);
-    static void Until(GameRun run, Func<bool> done)
-    {
-        for (int i = 0; i < 100 && !done(); i++) run.Do("wait 0.05");
-    }
 
     static GameRun NewMap(string name = "Duel")
     {
@@ -42,19 +38,19 @@ public class MapEditorTests
         run.Do("click CreateButton");
         var land = Ed.detailedMap;
         Assert.Equal((5, 4, 20), (land.heightmap.width, land.heightmap.height, land.GetComponent<MeshFilter>().sharedMesh.vertexCount));
-        Assert.True(Shown("mapToolPanel"));
+        Assert.True(On("mapToolPanel"));
 
         run.Do(Mouse(0, 1), "click Menu/NewButton");
-        Assert.True(Shown("newOverridePanel") && !Shown("createPanel"));
+        Assert.True(On("newOverridePanel") && !On("createPanel"));
         run.Do("click newOverridePanel/YesButton");
-        Assert.True(Shown("createPanel"));
+        Assert.True(On("createPanel"));
 
         // The rest: skybox, pause panel, main menu.
         run.Do("click CreateButton", "click mapSettingsPanel/Skybox2", "click Menu/PauseButton");
         Assert.Same(MapObjects.current.skyboxes[2], Camera.main.GetComponent<Skybox>().material);
-        Assert.True(Shown("pausePanel"));
+        Assert.True(On("pausePanel"));
         run.Do("click pausePanel/MainMenuButton", "wait 0.1");
-        Assert.Equal("menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("menu", Scene);
     }
 
     [Fact]
@@ -63,7 +59,7 @@ public class MapEditorTests
         using var run = NewMap();
         run.Do(Tool("P1B"));
         Assert.Equal(PlatformState.P1B, Ed.currentBuildState);
-        Assert.Equal(Ed.team_colors[0], GameRun.Find("mapToolPanel/P1B/Text").GetComponent<Text>().color);
+        Assert.Equal(Ed.team_colors[0], Find("mapToolPanel/P1B/Text").GetComponent<Text>().color);
         run.Do(Mouse(0, 1, 2, 3));
         foreach (int i in new[] { 1, 2, 3 })
             Assert.Equal((PlatformState.P1B, false, Ed.team_colors[0]), (Plat(i).platformState, Plat(i).isLeaderSpawn, Plat(i).GetComponent<MeshRenderer>().sharedMaterial.color));
@@ -93,12 +89,12 @@ public class MapEditorTests
         Assert.Equal("Duel|3|3|2|1", Values("name width height border skybox"));
         Assert.Equal("1000|200|5|5,4,3,2,1|10|8|1|6", Values("max_energy energy_per_round max_build_credits build_credtis_per_round max_gem_credits max_cards_in_hand draw_cards_per_round cards_at_start"));
         Assert.Equal(new[] { "-1,-1=P1B\t1", "0,0=B", "1,1=P2B\t1" }, map.GetProperty("platforms").EnumerateObject().Select(p => p.Name + "=" + p.Value));
-        var ship = GameRun.Find("mapObjectParent/SHIP").transform.position;
+        var ship = Find("mapObjectParent/SHIP").transform.position;
         Assert.Equal(ship.x + " " + ship.y + " " + ship.z + " 0 0 0 FF00FF", Values("objects").Split('"')[3]);
         Assert.All(new[] { "map", "color_map" }, k => Assert.StartsWith("iVBORw0KGgo", map.GetProperty(k).GetString()));
 
         run.Do("click Menu/PlatformsButton", Tool("D"), Mouse(0, 6), "click Menu/SaveButton");
-        Assert.True(Shown("savingPanel"));
+        Assert.True(On("savingPanel"));
         Assert.DoesNotContain("\"0,1\"", File.ReadAllText(file));
         run.Do("click savingPanel/YesButton");
         Assert.Contains("\"0,1\": \"D\"", File.ReadAllText(file));
@@ -146,7 +142,7 @@ public class MapEditorTests
         Assert.Equal("500|200|3\n2|4", Ed.maxEnergy.text + "|" + Ed.energyPerRound.text + "|" + Ed.buildCreditsPerRound.text + "|" + Ed.maxSpawnGems.value);
         Assert.Same(MapObjects.current.skyboxes[2], Camera.main.GetComponent<Skybox>().material);
         Assert.True(Plat(1).isLeaderSpawn && Plat(9).isLeaderSpawn && Plat(5).platformState == PlatformState.C);
-        var ship = GameRun.Find("mapObjectParent/SHIP").GetComponent<MapObject>();
+        var ship = Find("mapObjectParent/SHIP").GetComponent<MapObject>();
         Assert.Equal(("FF00FF", 45f), (Rgb(ship.GetColor()), Mathf.Round(ship.transform.eulerAngles.y)));
         Assert.Equal(102, ((Color32)Ed.detailedMap.heightmap.GetPixel(2, 2)).r);
         Assert.Equal("00FF00", Rgb(Ed.detailedMap.colormap.GetPixel(2, 2)));
@@ -161,7 +157,7 @@ public class MapEditorTests
 
         run.Do("click Menu/LoadButton");
         run.Do(Entry("Old", "DeleteButton"));
-        Assert.Equal("Do you really want to delete the map \"Old\"?", GameRun.Find("deletePanel/Text").GetComponent<Text>().text);
+        Assert.Equal("Do you really want to delete the map \"Old\"?", Text("deletePanel/Text"));
         run.Do("click deletePanel/YesButton");
         Assert.Equal(new[] { "Alpha.map" }, Directory.GetFiles(Path.Combine(run.Folder, "maps")).Select(Path.GetFileName));
     }
@@ -172,19 +168,19 @@ public class MapEditorTests
         using var run = NewMap("Shared");
         TwoPlayers(run);
         run.Do("click Menu/ShareButton", "click shareConfirm/ShareButton");
-        Until(run, () => Shown("sharePanel/shareCompleted"));
+        run.Until(() => On("sharePanel/shareCompleted"));
         string code = Field("shareCompleted/Code");
         Assert.Matches("^[A-Z0-9]{6}$", code);
         Assert.Contains("\"name\": \"Shared\"", run.Server.Requests("sharemap.php").Single().Field("map_code"));
 
         run.Do("click shareCompleted/CloseButton", Tool("D"), Mouse(0, 5), "type shareCode " + code, "key Return");
-        Until(run, () => Plat(5).platformState == PlatformState.UB);
+        run.Until(() => Plat(5).platformState == PlatformState.UB);
         run.Do("wait 0.1");
         Assert.True(Plat(1).isLeaderSpawn && Plat(9).isLeaderSpawn);
         Assert.Equal("Shared|", Ed.mapNameField.text + "|" + Field("shareCode"));
 
         run.Do("type shareCode ZZZZZZ", "key Return");
-        Until(run, () => Field("shareCode") != "ZZZZZZ");
+        run.Until(() => Field("shareCode") != "ZZZZZZ");
         Assert.Equal("unknown share code", Field("shareCode"));
     }
 
@@ -217,9 +213,9 @@ public class MapEditorTests
     {
         using var run = NewMap();
         run.Do("click Menu/ObjectsButton", "set categoryDropdown SHIPS");
-        Assert.True(Shown("Catalogue/SHIPS_Boat") && !Shown("Catalogue/BUILDING_House"));
+        Assert.True(On("Catalogue/SHIPS_Boat") && !On("Catalogue/BUILDING_House"));
         run.Do("click Catalogue/SHIPS_Ship", "wait 0.04", "key R", Mouse(0, 1));
-        var ship = GameRun.Find("mapObjectParent/SHIP").GetComponent<MapObject>();
+        var ship = Find("mapObjectParent/SHIP").GetComponent<MapObject>();
         Assert.Null(MapObject.current_selected);
         Assert.Equal(45f, ship.transform.eulerAngles.y, 3);
         Near(new Vector3(-0.9f, 0.3f, -1.1f), ship.transform.position);
@@ -240,6 +236,6 @@ public class MapEditorTests
         run.Do("click Menu/ObjectsButton");
         Assert.Equal((1f, 0f), (wool.color.a, wool.GetFloat("_Mode")));
         run.Do("mouse mapObjectParent/SHIP 1");
-        Assert.Null(GameRun.Find("mapObjectParent/SHIP"));
+        Assert.Null(Find("mapObjectParent/SHIP"));
     }
 }

@@ -3,15 +3,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
+using static GameRun;
 using Server = ServerStandIn.Server;
 
 public class MenuTests
 {
     // Card folders as Updater.DoConvert writes them from the Server's cards (if SIZE: monsters only, images that wide).
-    static void Cards(string folder, int size)
+    static void Cards(int size)
     {
         var data = new ServerStandIn.GameData(Path.Combine(AppContext.BaseDirectory, "data"));
         var keys = "name description card_type - - attack attack_range attack_angles defense movement_range movement_angles summon_energy - - ability - category".Split(' ');
@@ -20,29 +20,23 @@ public class MenuTests
         {
             var f = line.Split('\t');
             since = f[^1];
-            if (size > 0 && f[3] != "MONSTER")
-                continue;
-            string dir = Path.Combine(folder, "data", f[0]);
-            Directory.CreateDirectory(dir);
-            File.WriteAllLines(dir + "/data.ini", keys.Select((k, i) => k == "-" ? "" : k + " = " + f[i + 1].Replace("\r\n", "\\n")).Prepend("[data]"));
-            File.WriteAllBytes(dir + "/monster.png", size > 0 ? ServerStandIn.Png.Blank(size, size, 0xAA3322FF) : Convert.FromBase64String(f[4].Substring(22)));
+            if (size == 0 || f[3] == "MONSTER")
+                GameRun.Card(f[0], string.Join("\n", keys.Select((k, i) => k == "-" ? "" : k + " = " + f[i + 1].Replace("\r\n", "\\n"))),
+                    size > 0 ? ServerStandIn.Png.Blank(size, size, 0xAA3322FF) : Convert.FromBase64String(f[4].Substring(22)));
         }
     }
 
-    static GameRun Menu(int size = 0) => new GameRun("menu", prepare: f => { Cards(f, size); UnityEngine.Random.InitState(3); });
-    static void Restart(GameRun run) => run.Player.Start("menu", "--url", run.Server.Url, "--master", "127.0.0.1:" + run.Server.MasterPort);
+    static GameRun Menu(int size = 0) => new GameRun("menu", prepare: f => { Cards(size); UnityEngine.Random.InitState(3); });
     // U: the main panel, M: the server browser, D: the deck editor, A: its amount panel, S: the shop.
     static string P(string s) => s.Replace("U:", "Canvas/Menu/MainPanel/").Replace("M:", "Canvas/Menu/MultiplayerPanel/")
         .Replace("A:", "D:AmountPanel/").Replace("D:", "Canvas/Menu/DeckPanel/").Replace("S:", "Canvas/Menu/ShopPanel/");
     static void Do(GameRun run, params string[] commands) => run.Do(commands.Select(P).ToArray());
     static GameObject Go(string path) => GameRun.Find(P(path));
-    static string Text(string path) => Go(path).GetComponent<Text>().text;
-    static bool On(string path) => Go(path).activeInHierarchy;
-    static bool Usable(string path) => Go(path).GetComponent<Selectable>().interactable;
-    static string Scene => SceneManager.GetActiveScene().name;
+    static string Text(string path) => GameRun.Text(P(path));
+    static bool On(string path) => GameRun.On(P(path));
+    static bool Usable(string path) => GameRun.Usable(P(path));
     static string[] Shown<T>(string path, Func<T, string> f) => Go(path).GetComponentsInChildren<T>().Select(f).ToArray();
     static string[] CardNames(string path) => Shown<CardObjectInMenu>(path, c => c.cardName.text + " " + c.amount.text);
-    static string Misc(string key) => Translator.getMiscTranslation(key);
 
     [Fact]
     public void ProfileKeepsTheNameAndTheButtonsLeave()
@@ -62,11 +56,11 @@ public class MenuTests
         run.Do("wait 0.2");
         Assert.False(mm.errorPanel.gameObject.activeSelf);
 
-        Restart(run);
+        run.Restart("menu");
         Assert.Equal("Alice", MainMenuController.current.username_field.text);
         foreach (var (act, scene) in new[] { ("click U:Singleplayer", "singleplayer"), ("click U:MapEditor", "mapeditor"), ("key Backslash", "development"), ("click U:Quit", "menu") })
         {
-            Restart(run);
+            run.Restart("menu");
             Do(run, act, "wait 0.1");
             Assert.Equal(scene, Scene);
         }
@@ -92,7 +86,7 @@ public class MenuTests
         var join = run.Server.Packets("join").Single();
         Assert.Equal(new[] { "Player", Userdata.current.userid, Server.Md5("nope") }, join.Params);
         Assert.Equal(run.Server.PortOf("Private Room"), join.Port);
-        Assert.Equal(string.Format(Misc("wrong_server_password"), "wrong password"), Text("Canvas/Menu/ErrorPanel/Message"));
+        Assert.Equal(Misc("wrong_server_password", "wrong password"), Text("Canvas/Menu/ErrorPanel/Message"));
 
         Do(run, "click M:Servers/ServerEntry(Clone)#1/JoinButton", "wait 0.3");
         join = run.Server.Packets("join").Last();

@@ -1,27 +1,18 @@
-using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
+using static GameRun;
 
 public class SinglePlayerTests
 {
-    // The card folders the Updater writes, for the cards the level map shows.
-    static void Cards(string folder)
-    {
-        foreach (var (id, name) in new[] { (1, "Knight Commander"), (2, "Fire Drake"), (3, "Shadow Cat"), (4, "Goblin Scout") })
-        {
-            string dir = Path.Combine(folder, "data", "" + id);
-            Directory.CreateDirectory(dir);
-            File.WriteAllText(dir + "/data.ini", "[data]\nname = " + name + "\ncard_type = MONSTER\nattack_angles = ORTHOGONAL\nmovement_angles = ORTHOGONAL\n");
-            File.WriteAllBytes(dir + "/monster.png", new Texture2D(2, 2).EncodeToPNG());
-        }
-    }
-
-    // Starts in an empty scene, gives the user a progress on the Server, then opens the level map.
+    // Starts in an empty scene with the cards the level map shows, gives the user a progress on the Server, then opens the level map.
     static GameRun Open(string progress = null)
     {
-        var run = new GameRun("tutorial", prepare: Cards);
+        var run = new GameRun("tutorial", prepare: f =>
+        {
+            foreach (var (id, name) in new[] { (1, "Knight Commander"), (2, "Fire Drake"), (3, "Shadow Cat"), (4, "Goblin Scout") })
+                Card(id, "name = " + name + "\ncard_type = MONSTER\nattack_angles = ORTHOGONAL\nmovement_angles = ORTHOGONAL");
+        });
         if (progress != null) run.Server.Data.SetProgress(Userdata.current.userid, progress);
         Reopen(run);
         return run;
@@ -29,52 +20,43 @@ public class SinglePlayerTests
 
     static void Reopen(GameRun run)
     {
-        SceneManager.LoadScene("singleplayer");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("singleplayer");
         run.Do("wait 0.5");
     }
 
     static string Kept() => string.Join(" ", Object.FindObjectsOfType<LevelButton>().Select(b => b.name)
         .Concat(Object.FindObjectsOfType<MapButton>().Select(b => b.name)));
 
-    static string Scene() => SceneManager.GetActiveScene().name;
+    static Vector3 Mount(int world) => Find("singleplayer/World" + world + "/CamMount").transform.position;
 
-    static Vector3 Mount(int world) => GameRun.Find("singleplayer/World" + world + "/CamMount").transform.position;
-
-    static string Selected(int world) => GameRun.Find("singleplayer/World" + world + "/Levels").GetComponent<ButtonConnector>().selector.transform.parent.name;
+    static string Selected(int world) => Find("singleplayer/World" + world + "/Levels").GetComponent<ButtonConnector>().selector.transform.parent.name;
 
     [Fact]
-    public void ProgressFromServerDecidesTheLevelsLinesAndView()
+    public void ProgressFromServerDecidesTheLevelsLinesAndViewOrGoesBackToTheMenu()
     {
         using var run = Open();
         Assert.Equal(Userdata.current.userid, run.Server.Requests("singleplayer.php").Single().Field("userid"));
         Assert.Equal("tutorial,1.1,1.2", Userdata.current.singleplayer_level);
         Assert.Equal("tutorial 1.1 1.2 1.3 1.4 2.1 2.3 Previous", Kept());
         Assert.Equal("1.1 1.2 1.3", string.Join(" ", Object.FindObjectsOfType<LevelButton>().Where(b => b.GetComponent<LineRenderer>() != null).Select(b => b.name)));
-        Assert.False(GameRun.Find("Canvas/LoadingPanel").activeSelf);
+        Assert.False(Find("Canvas/LoadingPanel").activeSelf);
         var cam = Camera.main;
         Assert.Equal(Mount(1), cam.transform.position);
         // The narrowest whole angle that shows requiredOnScreen (10 left, 20 ahead): tan(16°) * 20 * 16/9 >= 10.
         Assert.Equal(32f, cam.fieldOfView);
-    }
 
-    [Fact]
-    public void CurrentLevelIsSelectedInItsWorldAndOnlyReachableLevelsStay()
-    {
-        using var run = Open("2.1");
+        // The current level is selected in its world, and only the reachable levels stay.
+        run.Server.Data.SetProgress(Userdata.current.userid, "2.1");
+        Reopen(run);
         Assert.Equal("tutorial 1.1 1.4 2.1 2.2 2.3 Previous", Kept());
         Assert.Equal("2.1", WorldSelector.level_selected);
         Assert.Equal("2.1", Selected(2));
         Assert.Equal(Mount(2), Camera.main.transform.position);
-    }
 
-    [Fact]
-    public void ServerUnreachableGoesBackToMenu()
-    {
-        using var run = new GameRun("tutorial", prepare: Cards);
         run.Server.Stop();
         Reopen(run);
-        run.Do("wait 0.5");
-        Assert.Equal("menu", Scene());
+        run.Until(() => Scene == "menu");
+        Assert.Equal("menu", Scene);
     }
 
     [Fact]
@@ -97,7 +79,7 @@ public class SinglePlayerTests
         Assert.DoesNotContain("enemy_image", shown);
 
         run.Do("click Canvas/EnemyPanel/close");
-        Assert.False(GameRun.Find("Canvas/EnemyPanel").activeSelf);
+        Assert.False(Find("Canvas/EnemyPanel").activeSelf);
         run.Do("click singleplayer/World2/Levels/Previous");
         Assert.Equal(Mount(1), Camera.main.transform.position);
     }
@@ -107,17 +89,18 @@ public class SinglePlayerTests
     {
         using var run = Open();
         run.Do("click singleplayer/World1/Levels/tutorial", "send \"Main Camera\" PlaySingleplayer", "wait 0.5");
-        Assert.Equal("tutorial", Scene());
+        Assert.Equal("tutorial", Scene);
 
         Reopen(run);
         run.Do("click Canvas/Back", "wait 0.3");
-        Assert.Equal("menu", Scene());
+        Assert.Equal("menu", Scene);
 
         Reopen(run);
-        run.Do("click singleplayer/World1/Levels/1.2", "click Canvas/EnemyPanel/start_button", "wait 1");
+        run.Do("click singleplayer/World1/Levels/1.2", "click Canvas/EnemyPanel/start_button");
+        run.Until(() => Scene == "game");
         var master = run.Server.Log.Single(r => r.Source == "master");
         Assert.Equal(new[] { Userdata.current.username + "'s Server", "pve1.2" }, master.Params);
         Assert.Equal(master.Params[0], run.Server.Games.Single(g => g.port == run.Server.Packets("join").Single().Port).name);
-        Assert.Equal("game", Scene());
+        Assert.Equal("game", Scene);
     }
 }

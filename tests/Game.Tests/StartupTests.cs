@@ -1,9 +1,8 @@
 using System.IO;
 using System.Linq;
 using UnityEngine;
-using UnityEngine.SceneManagement;
-using UnityEngine.UI;
 using Xunit;
+using static GameRun;
 
 public class StartupTests
 {
@@ -11,18 +10,14 @@ public class StartupTests
     static readonly string[] IniKeys = { "name", "description", "card_type", "attack", "attack_range", "attack_angles", "defense",
         "movement_range", "movement_angles", "summon_energy", "scale", "attackEffect", "ability", "summon_gems", "category" };
 
-    static string Text(string path) => GameRun.Find(path).GetComponent<Text>().text;
-    static bool Usable(string path) => GameRun.Find(path).GetComponent<Selectable>().interactable;
-    static string Misc(string key) => Translator.getMiscTranslation(key);
-    static string Scene => SceneManager.GetActiveScene().name;
-    static void Launch(GameRun run, string scene, string url) { run.Player.Start(scene, "--url", url); run.Do("wait 0.5"); }
+    static void Launch(GameRun run, string scene, string url = null) { run.Restart(scene, url); run.Do("wait 0.5"); }
 
     // The panel's question with the count and size the Server gives for these cards.
     static void AsksFor(GameRun run, string lang, string since)
     {
         var q = new System.Collections.Generic.Dictionary<string, string> { ["mode"] = "download_size", ["lang"] = lang, ["since"] = since };
         string[] a = run.Server.Data.Answer("cards.php", q).Item2.Split('\t');
-        Assert.Equal(string.Format(Misc("confirm_download"), a[0], a[1]), Text("Canvas/ConfirmDownloadPanel/Message"));
+        Assert.Equal(Misc("confirm_download", a[0], a[1]), Text("Canvas/ConfirmDownloadPanel/Message"));
     }
 
     [Fact]
@@ -34,7 +29,7 @@ public class StartupTests
         Assert.False(Usable("Canvas/StartButton"));
         AsksFor(run, "English", "");
         Assert.Matches("Progress  Text \"\\d / " + n, run.Do("click Canvas/ConfirmDownloadPanel/DownloadButton", "show Canvas/ProgressBar"));
-        run.Do("wait 1.5");
+        run.Until(() => Text("Canvas/StatusText") == Misc("ready_to_start"));
         var folders = Directory.GetDirectories("data").Where(d => File.Exists(Path.Combine(d, "data.ini"))).ToList();
         Assert.Equal(n, folders.Count);
         foreach (var d in folders)
@@ -51,7 +46,7 @@ public class StartupTests
         run.Do("click Canvas/StartButton");
         Assert.Contains("last_update = " + Newest, File.ReadAllText("settings.ini"));
         int loads = run.Server.Requests("cards.php").Length;
-        Launch(run, "updater", run.Server.Url);
+        Launch(run, "updater");
         Assert.Equal(Misc("ready_to_start"), Text("Canvas/StatusText"));
         Assert.True(Usable("Canvas/StartButton"));
         Assert.Equal(Newest, run.Server.Requests("cards.php").Skip(loads).Single().Field("since"));
@@ -76,7 +71,7 @@ public class StartupTests
         AsksFor(run, "English", "2024-01-01 10:00:04");
         Assert.False(Usable("Canvas/LanguageSelector"));
         run.Do("click Canvas/ConfirmDownloadPanel/CancelButton");
-        Assert.False(GameRun.Find("Canvas/ConfirmDownloadPanel").activeSelf);
+        Assert.False(Find("Canvas/ConfirmDownloadPanel").activeSelf);
         Assert.True(Usable("Canvas/LanguageSelector"));
 
         run.Do("set Canvas/LanguageSelector Deutsch", "wait 0.5");
@@ -84,7 +79,8 @@ public class StartupTests
         Assert.Equal(new[] { "Sprache", "Starten", "Herunterladen" },
             new[] { "LanguageLabel", "StartButton/Text", "ConfirmDownloadPanel/DownloadButton/Text" }.Select(p => Text("Canvas/" + p)));
         AsksFor(run, "Deutsch", "");
-        run.Do("click Canvas/ConfirmDownloadPanel/DownloadButton", "wait 1.5");
+        run.Do("click Canvas/ConfirmDownloadPanel/DownloadButton");
+        run.Until(() => Text("Canvas/StatusText") == "Bereit zum Start.");
         Assert.Contains("name = Feuerdrache", File.ReadAllText("data/2/data.ini"));
         Assert.Equal("Bereit zum Start.", Text("Canvas/StatusText"));
     }
@@ -97,24 +93,24 @@ public class StartupTests
         Assert.Equal("revolution", Scene);
         Assert.Contains("showedRevolution = 0", File.ReadAllText("settings.ini"));
         run.Do("set Canvas/Volume 40");
-        Assert.Equal((40, 40, 0.4f), (Userdata.current.volume_music, Userdata.current.volume_sound, GameRun.Find("Sound").GetComponent<AudioSource>().volume));
+        Assert.Equal((40, 40, 0.4f), (Userdata.current.volume_music, Userdata.current.volume_sound, Find("Sound").GetComponent<AudioSource>().volume));
         run.Do("click Canvas/StartButton", "wait 0.2");
         Assert.Equal("menu", Scene);
         Assert.Contains("showedRevolution = 1", File.ReadAllText("settings.ini"));
         Assert.Contains("volume_music = 40", File.ReadAllText("settings.ini"));
 
-        Launch(run, "updater", run.Server.Url);
+        Launch(run, "updater");
         run.Player.Pace = false;
         run.Do("click Canvas/StartButton", "wait 5");
         Assert.Equal("intro", Scene);
         int frames = 0;
-        while (GameRun.Find("Canvas/New Game Object") == null && frames++ < 100) run.Player.Frame();
+        while (Find("Canvas/New Game Object") == null && frames++ < 100) run.Player.Frame();
         Assert.True(frames is > 0 and < 100 && Scene == "intro", "loading screen after 6 s");
-        Assert.Null(GameRun.Find("Canvas/New Game Object").GetComponentInChildren<LoadingIndicator>());
+        Assert.Null(Find("Canvas/New Game Object").GetComponentInChildren<LoadingIndicator>());
         run.Do("wait 0.1");
         Assert.Equal("menu", Scene);
 
-        Launch(run, "intro", run.Server.Url);
+        Launch(run, "intro");
         run.Do("key Space", "wait 0.1");
         Assert.Equal("menu", Scene);
         Assert.True(Time.time < 1);
