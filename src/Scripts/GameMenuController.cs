@@ -218,6 +218,11 @@ public class GameMenuController : MonoBehaviour
         NetworkController.current.gamesocket.Send(new Packet("mapchange", lines));
     }
 
+    public void startGame()
+    {
+        NetworkController.current.gamesocket.Send(new Packet("startgame"));
+    }
+
     public void selectedDeckIndexChanged(int index)
     {
         NetworkController.current.gamesocket.Send(new Packet("deckchange", index.ToString()));

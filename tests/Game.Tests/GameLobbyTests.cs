@@ -42,10 +42,11 @@ public class GameLobbyTests
             "playerjoined\t9\t-1\t2\t1\t2\t1", "playerjoined\t10\t0\tDan\t0\t3\t1", "displayboss\t9\t2", "playernum\t8\t3", "teamchange\t8\t0",
             "playerquit\t10", "readybtn\tTrue", "expect readyStatus", "readystatus\t7\tTrue", "expect playercolorchange", "issingleplayer", "playerjoined\t11\t0\tEve\t0\t2\t1");
         string anna = L + "Players/UserInfo(Clone)#1/";
-        run.Do("click " + L + "ReadyButton", "set " + anna + "teamDropdown 3", "click " + anna + "teamColor", "wait 0.5");
+        run.Do("click " + L + "ReadyButton", "set " + anna + "teamDropdown 3", "click " + anna + "teamColor", "click " + L + "StartButton", "wait 0.5");
         var u = GameMenuController.userInfos;
         Assert.Equal(new[] { "Anna", "Bob", "Drake", "Eve" }, u.Select(i => i.text.text));
         Assert.Equal(new[] { "True", "7", "2", "7", "1" }, Sent(run, "readyStatus").Concat(Sent(run, "teamchange")).Concat(Sent(run, "playercolorchange")));
+        Assert.Single(run.Server.Packets("startgame"));
         Assert.Equal((0, 0, "Level: 3"), (ClientController.current.player_num, ClientController.current.myTeam, u[0].level.text));
         Assert.Equal(new[] { true, true, false }, u.Take(3).Select(i => i.rdyTick.gameObject.activeSelf));
         Assert.Equal(Translator.getTranslation("ready"), Text(L + "ReadyButton/Text"));
@@ -57,17 +58,17 @@ public class GameLobbyTests
     [Fact]
     public void DeckMapAndComputerChoicesShowTheirEntriesAndSendThePick()
     {
-        string map = "{\"name\":\"Isle\",\"platforms\":{\"0,0\":\"P1B\\t1\",\"2,0\":\"C1\",\"1,1\":\"B\",\"2,2\":\"D\"}}";
+        string map = "{\"platforms\":{\"0,0\":\"P1B\\t1\",\"2,0\":\"C1\",\"1,1\":\"B\",\"2,2\":\"D\"}}";
         using var run = Join(() => { Directory.CreateDirectory("maps"); File.WriteAllText("maps/isle.map", map); },
             Me, Asked, "decklist\t0\\tStarter\\t0\t1\\tDragons\\t1", "mapsavailable\tTrue");
         string deck = "DeckEntry(Clone)#2", entry = "MapEntry(Clone)";
-        Assert.Equal(("Starter", "Isle"), (Text(L + "DeckName"), Text(entry + "/mapTitle")));
+        Assert.Equal(("Starter", "isle"), (Text(L + "DeckName"), Text(entry + "/mapTitle")));
         Assert.Equal(CardManager.current.all_cards[1].MonsterImage, Get<Image>(deck + "/Hero").sprite);
         var preview = Get<Image>(entry + "/mapImage").sprite;
         Assert.Equal((Red, White, Grey), (Pixel(preview, 0, 0), Pixel(preview, 2, 0), Pixel(preview, 1, 1)));
         Assert.Equal(new[] { "Recruit", "Knight" }, GameMenuController.current.aiSelection.options.Skip(1).Select(o => o.text));
         run.Do("click " + deck, "click " + entry, "set " + L + "AiPanel/AiSelection Knight", "wait 0.3");
-        Assert.Equal(("Dragons", "Isle", false), (Text(L + "DeckName"), Text(L + "MapName"), On(L + "DeckPanel") || On(L + "MapPanel")));
+        Assert.Equal(("Dragons", "isle", false), (Text(L + "DeckName"), Text(L + "MapName"), On(L + "DeckPanel") || On(L + "MapPanel")));
         Assert.Equal(new[] { "1", map, "1" }, Sent(run, "deckchange").Concat(Sent(run, "mapchange")).Concat(Sent(run, "addai")));
     }
 
@@ -90,7 +91,8 @@ public class GameLobbyTests
         Assert.Equal(6, mm.polyMap.GetComponent<MeshFilter>().sharedMesh.vertexCount);
         Assert.Equal(MapObjects.current.skyboxes[2], Camera.main.GetComponent<Skybox>().material);
         run.Pass();
-        Assert.Equal((new Vector3(1, 0, 0), false), (mm.players[1].kingPlatform.transform.position, mm.polyMap.gameObject.activeSelf));
+        Assert.Equal((new Vector3(1, 0, 0), false, 2), (mm.players[1].kingPlatform.transform.position, mm.polyMap.gameObject.activeSelf, mm.map_layout.Count));
+        Assert.Equal(Color.blue, mm.players[1].kingPlatform.GetComponent<MeshRenderer>().materials[0].color);
         run.Pass();
         Assert.True(On("MapManager/DefaultMap") && !On("MapManager/Map") && mm.map_layout.Count == 49);
     }

@@ -48,6 +48,8 @@ public class GameTurnTests
         Assert.True(On("Canvas/DropCardPanel"));
         Assert.Equal(Misc("card_hand_limit_reached.single", 1), Text("Canvas/DropCardPanel/Text"));
         Assert.Single(GameMenuController.current.removeAtRound);
+        run.Do("click " + G + "Hand/CardPreview(Clone)#2", "wait 0.2");
+        Assert.Equal(new[] { "2" }, run.Server.Packets("setselectedcard").Single().Params);
 
         run.Pass();
         Assert.Equal(("Me", Color.red, Translator.getTranslationSection("phases", "plan_phase_1")), (Text(G + "Title"), Find(G + "Title").GetComponent<Text>().color, Text(G + "Subtitle")));
@@ -84,8 +86,8 @@ public class GameTurnTests
         Assert.NotNull(U(-2, -3).GetComponentInChildren<UnitSelectionMarker>());
         run.Do("click " + At(-2, -3, "/PlayerUnit(Clone)/MovementMarkers(Clone)/Pointer"));
         Assert.Equal(new[] { -1f, 0f }, Object.FindObjectsOfType<TargetPointer>().Select(t => Mathf.Round(t.transform.position.x)).OrderBy(x => x));
-        run.Do("click " + At(-2, -3, "/PlayerUnit(Clone)/MovementMarkers(Clone)/DirectionMarker(Clone)"), "wait 0.5");
-        Assert.Equal(new[] { V(-2, -3), V(-1, -3) }, run.Server.Packets("moveunit").Single().Params);
+        run.Do("click " + At(-2, -3, "/PlayerUnit(Clone)/MovementMarkers(Clone)/DirectionMarker(Clone)#2"), "wait 0.5");
+        Assert.Equal(new[] { V(-2, -3), V(0, -3) }, run.Server.Packets("moveunit").Single().Params);
         Assert.Equal((1, Plat(-1, -3).transform), (U(-1, -3).unit_id, U(-1, -3).transform.parent));
 
         run.Do("click " + At(-1, -3));
@@ -164,7 +166,7 @@ public class GameTurnTests
     public void TheEndHidesTheGameShowsResultUnlockCreditsAndReactions()
     {
         using var run = Join(false, Unit(-3, -3, 0, 0, true), Unit(3, 3, 0, 1, true), "synccards\t1\t2", "reaction\t1\tgg", Gate,
-            "youlost", "givecredits\t25", "showunlock\t2\t0\t1", "end_win\tMe", Gate, "end_draw");
+            "youlost", "givecredits\t25", "showunlock\t2\t0\t1", "end_win\tFoe", Gate, "end_draw");
         var bubble = Find("ReactionBubble(Clone)");
         Assert.Equal(("Good game!", U(3, 3).transform.position + Vector3.up), (bubble.GetComponentInChildren<TextMeshProUGUI>().text, bubble.transform.position));
         run.Do("click " + G + "ChatButton");
@@ -176,7 +178,7 @@ public class GameTurnTests
         Assert.Equal("+ 25", Text("Canvas/ReceivedCoins/Text"));
         Assert.Equal(Misc("unlocked_card", 2, "Knight"), Text("Canvas/UnlockPanel/Text"));
         Assert.True(On("Canvas/EndPanel/Win") && On("Canvas/Chat") && On("Canvas/ReceivedCoins") && On("Canvas/UnlockPanel"));
-        Assert.Equal(Misc("game_end_win", "Me"), Text("Canvas/EndPanel/Message"));
+        Assert.Equal(("Game won", Misc("game_end_win", "Foe")), (Text("Canvas/EndPanel/Win"), Text("Canvas/EndPanel/Message")));
 
         run.Pass("0.8");
         Assert.False(On("Canvas/EndPanel/Win"));

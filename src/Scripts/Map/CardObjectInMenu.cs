@@ -32,12 +32,16 @@ public class CardObjectInMenu : MonoBehaviour, IPointerClickHandler
         amount.text = "";
     }
 
-    //A click in the deck editor asks how many of this card the deck holds
+    //A click in the deck editor asks how many of this card the deck holds; in the game a card of the hand is chosen
     public virtual void OnPointerClick(PointerEventData eventData)
     {
         if (deckcard != null)
         {
             DeckManager.current.showAmountPanelForCard(deckcard);
+        }
+        else if (ClientController.current != null && transform.parent == CardManager.current.cardPanel)
+        {
+            NetworkController.current.gamesocket.Send(new Packet("setselectedcard", ClientController.current.cards[transform.GetSiblingIndex()].ToString()));
         }
     }
 }

@@ -29,7 +29,7 @@ public class MapEntry : MonoBehaviour
         mapImage.enabled = false;
 
         string file = GameMenuController.current.maps[index - 1];
-        string mapname = file.Substring(file.LastIndexOf("\\") + 1);
+        string mapname = file.Substring(file.LastIndexOf(Path.DirectorySeparatorChar) + 1);
         mapname = mapname.Substring(0, mapname.Length - 4);
 
         JSONObject returnObj = new JSONObject(File.ReadAllText(file));

@@ -55,7 +55,7 @@ public static class GameScene
         objects.userinfo_parent = K.Obj("Players", lobby).transform;
         gm.readyButton = K.Button("ReadyButton", lobby, "", ui.onRdyButton, "ready");
         gm.readyButton.interactable = false;
-        var start = K.Button("StartButton", lobby, "", null, "start_game");
+        var start = K.Button("StartButton", lobby, "", gm.startGame, "start_game");
         start.interactable = false;
         start.gameObject.SetActive(false);
         objects.start_button = start.transform;
@@ -97,7 +97,7 @@ public static class GameScene
         K.Text("Title", gm.dropCardPanel, "", "drop_cards");
         gm.dropCardText = K.Text("Text", gm.dropCardPanel);
         var end = gm.end_panel = K.Panel("EndPanel", canvas, false).transform;
-        K.Text("Win", end, "", "you_won");
+        K.Text("Win", end, "", "game_won");
         K.Text("Message", end).gameObject.AddComponent<AnimatedText>();
         K.Button("LeaveButton", end, "", leave, "leave");
         gm.received_coins_display = K.Text("Text", K.Panel("ReceivedCoins", canvas, false).transform);
@@ -147,7 +147,7 @@ public static class GameScene
         mm.movementMarkers = circle.gameObject;
         mm.directionMarkers = K.Prefab("DirectionMarker", typeof(BoxCollider), typeof(TargetPointer));
         mm.attackMarker = K.Prefab("AttackMarker", typeof(BoxCollider), typeof(AttackMarker));
-        mm.attackMarker.GetComponent<BoxCollider>().size = Vector3.one * .8f;
+        mm.attackMarker.GetComponent<BoxCollider>().size = mm.directionMarkers.GetComponent<BoxCollider>().size = Vector3.one * .8f;
         mm.unitSelectionMarker = K.Prefab("UnitSelectionMarker", typeof(UnitSelectionMarker));
 
         // Default map: 7 x 7, a base of three and a possible platform in each corner

@@ -69,6 +69,7 @@ namespace UnityEngine
                 foreach (var mb in Live()) Call(mb, Msg.LateUpdate);
                 MouseEvents();
                 foreach (var mb in Live()) Call(mb, Msg.OnGUI);
+                ProcessDestroys();
                 tick++; phase = Phase.EndOfFrame;
                 StepRoutines();
                 phase = Phase.None;

@@ -26,6 +26,8 @@ namespace UnityEngine
             return t;
         }
 
+        public int GetSiblingIndex() => parentT != null ? parentT.children.IndexOf(this) : PlayerLoop.roots.IndexOf(gameObject);
+
         public void SetAsLastSibling()
         {
             if (parentT == null) return;
