@@ -142,7 +142,7 @@ namespace ServerStandIn
             return list;
         }
 
-        byte[] Image(string file, uint colour) => file.Length > 0 ? File.ReadAllBytes(FilePath(file)) : Png.Blank(8, 8, colour);
+        byte[] Image(string file, uint colour) => file.Length > 0 ? File.ReadAllBytes(FilePath(file)) : Png.Blank(16, 16, colour);
 
         static uint TypeColour(string type) => type.ToUpperInvariant() switch
         {

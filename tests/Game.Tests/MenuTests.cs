@@ -10,8 +10,8 @@ using Server = ServerStandIn.Server;
 
 public class MenuTests
 {
-    // Card folders as Updater.DoConvert writes them from the Server's cards (if SIZE: monsters only, images that wide).
-    static void Cards(int size)
+    // Card folders as Updater.DoConvert writes them from the Server's cards.
+    static void Cards()
     {
         var data = new ServerStandIn.GameData(Path.Combine(AppContext.BaseDirectory, "data"));
         var keys = "name description card_type - - attack attack_range attack_angles defense movement_range movement_angles summon_energy - - ability - category".Split(' ');
@@ -20,13 +20,12 @@ public class MenuTests
         {
             var f = line.Split('\t');
             since = f[^1];
-            if (size == 0 || f[3] == "MONSTER")
-                GameRun.Card(f[0], string.Join("\n", keys.Select((k, i) => k == "-" ? "" : k + " = " + f[i + 1].Replace("\r\n", "\\n"))),
-                    size > 0 ? ServerStandIn.Png.Blank(size, size, 0xAA3322FF) : Convert.FromBase64String(f[4].Substring(22)));
+            GameRun.Card(f[0], string.Join("\n", keys.Select((k, i) => k == "-" ? "" : k + " = " + f[i + 1].Replace("\r\n", "\\n"))),
+                Convert.FromBase64String(f[4].Substring(22)));
         }
     }
 
-    static GameRun Menu(int size = 0) => new GameRun("menu", prepare: f => { Cards(size); UnityEngine.Random.InitState(3); });
+    static GameRun Menu() => new GameRun("menu", prepare: f => { Cards(); UnityEngine.Random.InitState(3); });
     // U: the main panel, M: the server browser, D: the deck editor, A: its amount panel, S: the shop.
     static string P(string s) => s.Replace("U:", "Canvas/Menu/MainPanel/").Replace("M:", "Canvas/Menu/MultiplayerPanel/")
         .Replace("A:", "D:AmountPanel/").Replace("D:", "Canvas/Menu/DeckPanel/").Replace("S:", "Canvas/Menu/ShopPanel/");
@@ -200,12 +199,17 @@ public class MenuTests
         Assert.Equal((40, 70, 150, 1.24f, 2.5f), (u.volume_music, u.volume_sound, u.healthBarSize, u.camMovementSpeed, u.camZoomSpeed));
         Assert.Equal((0.4f, 0.7f, 1.5f, 1), (Go("Music").GetComponent<AudioSource>().volume, Go("Sound").GetComponent<AudioSource>().volume,
             unit.healthBar.localScale.y, QualitySettings.GetQualityLevel()));
+
+        run.Restart("menu");
+        Do(run, "click U:Settings");
+        u = Userdata.current;
+        Assert.Equal((40, 70, 150, 1.24f, 2.5f, 1), (u.volume_music, u.volume_sound, u.healthBarSize, u.camMovementSpeed, u.camZoomSpeed, Go("Canvas/Menu/SettingsPanel/Quality").GetComponent<Dropdown>().value));
     }
 
     [Fact]
     public void MenuBackgroundBuildsItsMapAndPutsMonstersOnSomePlatforms()
     {
-        using var run = Menu(16);
+        using var run = Menu();
         run.Do("wait 0.1");
         Assert.Equal(256, Go("Background/Terrain").GetComponent<MeshFilter>().sharedMesh.vertexCount);
         Assert.NotNull(Go("Background/Terrain").GetComponent<MeshRenderer>().sharedMaterial.GetTexture("_MainTex"));

@@ -25,6 +25,7 @@ public class SettingsPanel : MonoBehaviour
     public void setMusicVolume(Slider slider)
     {
         Userdata.current.volume_music = (int)slider.value;
+        Userdata.current.Save();
         foreach (AudioController ac in FindObjectsOfType<AudioController>())
         {
             ac.updateSound();
@@ -34,6 +35,7 @@ public class SettingsPanel : MonoBehaviour
     public void setSoundVolume(Slider slider)
     {
         Userdata.current.volume_sound = (int)slider.value;
+        Userdata.current.Save();
 
         foreach (AudioController ac in FindObjectsOfType<AudioController>())
         {
@@ -44,6 +46,7 @@ public class SettingsPanel : MonoBehaviour
     public void setHealthBarSize(Slider slider)
     {
         Userdata.current.healthBarSize = (int)slider.value;
+        Userdata.current.Save();
 
         foreach (PlayerUnit pu in FindObjectsOfType<PlayerUnit>())
         {
@@ -54,11 +57,13 @@ public class SettingsPanel : MonoBehaviour
     public void setCamZoomSpeed(Slider slider)
     {
         Userdata.current.camZoomSpeed = Mathf.Round(slider.value * 100)/100;
+        Userdata.current.Save();
     }
 
     public void setCamMovementSpeed(Slider slider)
     {
         Userdata.current.camMovementSpeed = Mathf.Round(slider.value * 100) / 100; ;
+        Userdata.current.Save();
     }
 
     public void updateQualitySettings()
