@@ -26,7 +26,7 @@ namespace UnityEngine
             return t;
         }
 
-        public int GetSiblingIndex() => parentT != null ? parentT.children.IndexOf(this) : PlayerLoop.roots.IndexOf(gameObject);
+        public int GetSiblingIndex() => parentT.children.IndexOf(this);
 
         public void SetAsLastSibling()
         {
