@@ -83,6 +83,7 @@ public class EditorPlatform : MonoBehaviour
 
         if (isLeaderSpawn)
         {
+            foreach (Transform t in this.transform) Destroy(t.gameObject);
             GameObject go = Instantiate(MapEditorController.current.crownObject, this.transform);
             Destroy(go.GetComponent<BossLife>());
 

@@ -73,8 +73,8 @@ public class MapObject : MonoBehaviour {
 
     public void StartEditing() {
         if(current_selected != null) {
-            current_selected.EndEditing();
             current_selected.hasClick = true;
+            current_selected.EndEditing();
         }else {
             if(MapObjects.current.is_colorzize) {
                 foreach(Material mat in GetComponent<MeshRenderer>().materials) {

@@ -103,6 +103,9 @@ public class GameTurnTests
         Assert.Equal((2, 2), (U(-1, -2).health, (int)U(-1, -3).canMoveIn));
         run.Do("mouse " + At(-1, -2) + " 1");
         Assert.Equal(("7", "2/4"), (info.attack.text, info.defense.text));
+        info = Object.Instantiate(info.gameObject, info.transform.parent).GetComponent<MonsterInfo>();
+        run.Do("mouse " + At(-1, -3) + " 1");
+        Assert.Same(U(-1, -3).transform, info.followObject);
 
         run.Pass();
         var dying = Find("DyingUnit(Clone)").transform;

@@ -191,12 +191,14 @@ public class MapEditorTests
         var land = Ed.detailedMap;
         float H(int x, int z) => land.heightmap.GetPixel(x, z).grayscale;
         string Colour() => Rgb(land.colormap.GetPixel(2, 2));
+        var mesh = land.GetComponent<MeshFilter>().sharedMesh;
         run.Do("click Menu/TerrainButton", "set sliderToolStrength 20", "set sliderToolSize 2",
             "set sliderMaxHeight 255", "mouse LowPolyEditor 0 0.1");
         Assert.InRange(H(2, 2), 0.15f, 0.25f);
         Assert.Equal((H(2, 2), 0f), (H(1, 1), H(0, 2)));
         Assert.Equal("00FF00", Colour());
         Assert.Equal(H(2, 2) * 20, land.GetComponent<MeshFilter>().sharedMesh.vertices[12].y, 3);
+        Assert.True(mesh == null);
 
         run.Do("mouse LowPolyEditor 0 0.3", "mouse LowPolyEditor 2");
         Assert.Equal("CBCBCB", Colour());

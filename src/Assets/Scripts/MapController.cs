@@ -135,8 +135,8 @@ public class MapController : MonoBehaviour
             }
         }
 
-        int width = (int)(highest.x + Mathf.Abs(lowest.x)) + 1;
-        int height = (int)(highest.y + Mathf.Abs(lowest.y)) + 1;
+        int width = (int)Mathf.Max(highest.x - lowest.x, 0) + 1;
+        int height = (int)Mathf.Max(highest.y - lowest.y, 0) + 1;
 
         Texture2D mini_map = new Texture2D(width, height, TextureFormat.ARGB32, false);
 
@@ -182,6 +182,11 @@ public class MapController : MonoBehaviour
         yield return new WaitForEndOfFrame();
 
         //Apply and show
+        if (MapManager.current.mini_map != null)
+        {
+            Destroy(MapManager.current.mini_map_image.sprite);
+            Destroy(MapManager.current.mini_map);
+        }
         MapManager.current.mini_map = mini_map;
         MapManager.current.mini_map.filterMode = FilterMode.Point;
         MapManager.current.mini_map_image.sprite = Sprite.Create(mini_map, new Rect(0, 0, MapManager.current.mini_map.width, MapManager.current.mini_map.height), new Vector2(.5f, .5f));

@@ -72,8 +72,8 @@ public class MapEntry : MonoBehaviour
             if (pair.Key.y > highest.y) highest.y = pair.Key.y;
         }
 
-        int mapSize_x = (int)(highest.x + Mathf.Abs(lowest.x)) + 1;
-        int mapSize_y = (int)(highest.y + Mathf.Abs(lowest.y)) + 1;
+        int mapSize_x = (int)Mathf.Max(highest.x - lowest.x, 0) + 1;
+        int mapSize_y = (int)Mathf.Max(highest.y - lowest.y, 0) + 1;
 
         //Create the texture
         Texture2D mini_map = new Texture2D(mapSize_x, mapSize_y, TextureFormat.ARGB32, false);

@@ -20,7 +20,7 @@ public class MeshCanvasRenderer : MonoBehaviour
         GameObject camera_object = new GameObject();
         Camera _camera = camera_object.AddComponent<Camera>();
         _camera.backgroundColor = new Color(0, 0, 0, 0);
-        _camera.clearFlags = CameraClearFlags.Nothing;
+        _camera.clearFlags = CameraClearFlags.SolidColor;
 
         texture = new RenderTexture((int)size.x, (int)size.y, 24);
 
@@ -41,6 +41,7 @@ public class MeshCanvasRenderer : MonoBehaviour
         Rect rect = new Rect(0, 0, texture.width, texture.height);
         RenderTexture.active = texture;
         texture2D.ReadPixels(rect, 0, 0);
+        RenderTexture.active = null;
 
         //Make the background color transparent
         Color32[] pixels = texture2D.GetPixels32();
@@ -60,5 +61,6 @@ public class MeshCanvasRenderer : MonoBehaviour
 
         DestroyImmediate(render_object.gameObject);
         DestroyImmediate(camera_object.gameObject);
+        Destroy(texture);
     }
 }

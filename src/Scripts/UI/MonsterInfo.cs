@@ -27,6 +27,7 @@ public class MonsterInfo : MonoBehaviour
         if (current != null)
         {
             Destroy(current);
+            current = this;
         }else
         {
             current = this;

@@ -136,7 +136,7 @@ public class LowPolyEditor : MonoBehaviour {
         Ray r = Camera.main.ScreenPointToRay(Input.mousePosition);
         RaycastHit hit = new RaycastHit();
 
-        if(Physics.Raycast(r, out hit)) {
+        if(Physics.Raycast(r, out hit) && hit.collider.gameObject.Equals(gameObject)) {
             int mouseX = Mathf.RoundToInt(hit.point.x + width / 2);
             int mouseZ = Mathf.RoundToInt(hit.point.z + length / 2);
 

@@ -33,6 +33,7 @@ public class LowPolyTerrain : MonoBehaviour {
             meshFilter = GetComponent<MeshFilter>();
         }
 
+        Destroy(visualMesh);
         visualMesh = new Mesh();
         if(heightMap != null) {
             width = heightMap.width;

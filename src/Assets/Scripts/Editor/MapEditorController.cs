@@ -972,6 +972,7 @@ public class MapEditorController : MonoBehaviour
 		if( www.isNetworkError || www.isHttpError )
 		{
 			Debug.Log( www.error );
+			shareCompleted.GetComponentInChildren<InputField>( true ).text = www.error;
 		}
 		else
 		{
@@ -984,6 +985,7 @@ public class MapEditorController : MonoBehaviour
 				shareCompleted.GetComponentInChildren<InputField>( true ).text = www.downloadHandler.text;
 			}
 		}
+		www.Dispose();
 
 		shareInProgress.gameObject.SetActive( false );
 		shareCompleted.gameObject.SetActive( true );
@@ -1019,6 +1021,7 @@ public class MapEditorController : MonoBehaviour
 				shareCode.text = www.downloadHandler.text;
 			}
 		}
+		www.Dispose();
 	}
 
 
