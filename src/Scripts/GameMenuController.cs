@@ -198,6 +198,7 @@ public class GameMenuController : MonoBehaviour
                 }
             }
         }
+        www.Dispose();
 
         aiSelection.onValueChanged.RemoveAllListeners();
         aiSelection.ClearOptions();
@@ -237,7 +238,7 @@ public class GameMenuController : MonoBehaviour
     public void showUnlockedScreen(int new_level, bool isAI, int id)
     {
         Card card = CardManager.current.all_cards[id];
-        unlock_text.text = string.Format(Translator.getMiscTranslation(isAI ? "unlocked_ai" : "unlocked_card"), new_level, card.CardName);
+        unlock_text.text = string.Format(Translator.getTranslationSection("misc", isAI ? "unlocked_ai" : "unlocked_card"), new_level, card.CardName);
         unlock_image.sprite = card.MonsterImage;
         unlock_panel.gameObject.SetActive(true);
     }

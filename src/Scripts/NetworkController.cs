@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -126,19 +127,20 @@ public class NetworkController : MonoBehaviour {
 				return;
 			}
 
-			string ip = masterServerIp;
-			if (!ip.Equals("127.0.0.1"))
-			{
-				IPHostEntry ipHost = Dns.GetHostEntry(masterServerIp);
-				if (ipHost.AddressList.Length > 0)
-				{
-					ip = ipHost.AddressList[0].ToString();
-				}
-			}
-
+			TcpSocket g_socket = null;
 			try
 			{
-				TcpSocket g_socket = new TcpSocket(ip, masterServerPort);
+				string ip = masterServerIp;
+				if (!ip.Equals("127.0.0.1"))
+				{
+					IPHostEntry ipHost = Dns.GetHostEntry(masterServerIp);
+					if (ipHost.AddressList.Length > 0)
+					{
+						ip = ipHost.AddressList[0].ToString();
+					}
+				}
+
+				g_socket = new TcpSocket(ip, masterServerPort);
 				g_socket.writeLine(Userdata.current.username + "'s Server\tpve" + level);
 				string response = g_socket.readLine();
 				string[] server_data = response.Split(':');
@@ -149,6 +151,8 @@ public class NetworkController : MonoBehaviour {
 				});
 			} catch
 			{
+				if (g_socket != null)
+					g_socket.close();
 				CustomSceneManager.HideLoadingScreen();
 			}
 		});
@@ -168,44 +172,53 @@ public class NetworkController : MonoBehaviour {
 
 		Thread subthread = new Thread(() =>
 		{
-			string ip = masterServerIp;
-			if (!ip.Equals("127.0.0.1"))
-			{
-				IPHostEntry ipHost = Dns.GetHostEntry(masterServerIp);
-				if (ipHost.AddressList.Length > 0)
-				{
-					ip = ipHost.AddressList[0].ToString();
-				}
-			}
-
-			string password = null;
+			TcpSocket g_socket = null;
 			try
-            {
-				password = MainMenuController.current.host_server_input.text;
-				if(password.Length == 0)
+			{
+				string ip = masterServerIp;
+				if (!ip.Equals("127.0.0.1"))
+				{
+					IPHostEntry ipHost = Dns.GetHostEntry(masterServerIp);
+					if (ipHost.AddressList.Length > 0)
+					{
+						ip = ipHost.AddressList[0].ToString();
+					}
+				}
+
+				string password = null;
+				try
                 {
-					password = null;
+					password = MainMenuController.current.host_server_input.text;
+					if(password.Length == 0)
+                    {
+						password = null;
+                    }
+				}
+				catch
+                {
+
                 }
+
+				if(password != null)
+                {
+					password = MD5.CalculateMD5Hash(password);
+                }
+
+				g_socket = new TcpSocket(ip, masterServerPort);
+				g_socket.writeLine(Userdata.current.username + "'s Server\tpvp" + (password==null?"":"\t"+password));
+				string response = g_socket.readLine();
+				string[] server_data = response.Split(':');
+				g_socket.close();
+
+				UnityMainThreadDispatcher.Instance().Enqueue(() => {
+					JoinServer(server_data[0], int.Parse(server_data[1]));
+				});
+			} catch
+			{
+				if (g_socket != null)
+					g_socket.close();
+				CustomSceneManager.HideLoadingScreen();
 			}
-			catch
-            {
-
-            }
-
-			if(password != null)
-            {
-				password = MD5.CalculateMD5Hash(password);
-            }
-
-			TcpSocket g_socket = new TcpSocket(ip, masterServerPort);
-			g_socket.writeLine(Userdata.current.username + "'s Server\tpvp" + (password==null?"":"\t"+password));
-			string response = g_socket.readLine();
-			string[] server_data = response.Split(':');
-			g_socket.close();
-
-			UnityMainThreadDispatcher.Instance().Enqueue(() => {
-				JoinServer(server_data[0], int.Parse(server_data[1]));
-			});
 		});
 		subthread.Start();
 	}
@@ -266,7 +279,7 @@ public class NetworkController : MonoBehaviour {
 	public static Vector2 parseVector2(string str)
     {
 		string[] vector_str = str.Substring(1, str.Length-2).Split(',');
-		return new Vector2(float.Parse(vector_str[0]), float.Parse(vector_str[1]));
+		return new Vector2(float.Parse(vector_str[0], CultureInfo.InvariantCulture), float.Parse(vector_str[1], CultureInfo.InvariantCulture));
     }
 
 	void OnPacketReceive(Packet[] packets)
@@ -647,7 +660,7 @@ public class NetworkController : MonoBehaviour {
 					break;
 				case "playattackeffect":
 					Vector2 currentPosa = parseVector2(r.parameter[0]);
-					float anglea = float.Parse(r.parameter[1]);
+					float anglea = float.Parse(r.parameter[1], CultureInfo.InvariantCulture);
 
 					PlayerUnit pu12 = PlayerUnit.getByPos(currentPosa);
 					if (pu12 != null)

@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -73,10 +75,14 @@ public class GameTurnTests
     [Fact]
     public void UnitsAreSelectedMovedAttackedHoveredChangedAndKilled()
     {
+        // Packets read under a locale with a decimal comma
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE") { NumberFormat = { NumberDecimalSeparator = ",", NumberGroupSeparator = "." } };
         using var run = Join(false, "buildplatform\t" + V(-1, -3), "buildplatform\t" + V(0, -3), "buildplatform\t" + V(-1, -2), Unit(-3, -3, 0, 0, true),
             Unit(-2, -3, 1, 0), Unit(3, 3, 0, 1, true), Unit(-1, -2, 1, 1), "bosshealth\t1\t8", Me, "setphase\tPLAN_PHASE_1", "expect moveunit", "moveunit\t" + V(-2, -3) + "\t" + V(-1, -3),
             "setphase\tATTACK_PHASE", "expect attackunit", "playattackeffect\t" + V(-1, -3) + "\t90", "unithealth\t" + V(-1, -2) + "\t2",
             "overridevalue\t" + V(-1, -2) + "\tattack\t7", "updateunit\t" + V(-1, -3) + "\t2", Gate, "killunit\t" + V(-1, -2), "killunit\t" + V(3, 3));
+        CultureInfo.CurrentCulture = culture;
         Assert.True(U(-3, -3).crown.activeSelf && !U(-2, -3).crown.activeSelf);
         Assert.Equal("8", U(3, 3).crown.GetComponentInChildren<TextMesh>().text);
 
@@ -166,7 +172,7 @@ public class GameTurnTests
     public void TheEndHidesTheGameShowsResultUnlockCreditsAndReactions()
     {
         using var run = Join(false, Unit(-3, -3, 0, 0, true), Unit(3, 3, 0, 1, true), "synccards\t1\t2", "reaction\t1\tgg", Gate,
-            "youlost", "givecredits\t25", "showunlock\t2\t0\t1", "end_win\tFoe", Gate, "end_draw");
+            "youlost", "givecredits\t25", "showunlock\t2\t0\t1", "end_win\tFoe", Gate, "end_draw", "showunlock\t3\t1\t0");
         var bubble = Find("ReactionBubble(Clone)");
         Assert.Equal(("Good game!", U(3, 3).transform.position + Vector3.up), (bubble.GetComponentInChildren<TextMeshProUGUI>().text, bubble.transform.position));
         run.Do("click " + G + "ChatButton");
@@ -180,7 +186,12 @@ public class GameTurnTests
         Assert.True(On("Canvas/EndPanel/Win") && On("Canvas/Chat") && On("Canvas/ReceivedCoins") && On("Canvas/UnlockPanel"));
         Assert.Equal(("Game won", Misc("game_end_win", "Foe")), (Text("Canvas/EndPanel/Win"), Text("Canvas/EndPanel/Message")));
 
+        // A language file without the unlock messages
+        string lang = "data/lang/English.ini";
+        File.WriteAllLines(lang, File.ReadAllLines(lang).Where(l => !l.StartsWith("unlocked_")));
+        Translator.current.lang_ini = null;
         run.Pass("0.8");
+        Assert.Equal("unlocked_ai", Text("Canvas/UnlockPanel/Text"));
         Assert.False(On("Canvas/EndPanel/Win"));
         Assert.Equal(Misc("game_end_draw"), Text("Canvas/EndPanel/Message"));
         run.Player.Pace = false;

@@ -101,6 +101,11 @@ public class MenuTests
         Assert.Equal(new[] { "Player's Server", "pvp", Server.Md5("hunter2") }, run.Server.Log.Single(r => r.Source == "master").Params);
         Assert.Equal(run.Server.PortOf("Player's Server"), run.Server.Packets("join").Single().Port);
         Assert.Equal("game", Scene);
+
+        run.Restart("menu");
+        NetworkController.current.masterServerIp = "nohost.invalid";
+        Do(run, "click U:Multiplayer", "click M:Host", "click M:HostPanel/Host", "wait 0.5");
+        Assert.Null(GameRun.Find("Canvas/New Game Object"));
     }
 
     [Fact]

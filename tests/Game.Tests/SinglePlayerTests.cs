@@ -102,5 +102,10 @@ public class SinglePlayerTests
         Assert.Equal(new[] { Userdata.current.username + "'s Server", "pve1.2" }, master.Params);
         Assert.Equal(master.Params[0], run.Server.Games.Single(g => g.port == run.Server.Packets("join").Single().Port).name);
         Assert.Equal("game", Scene);
+
+        Reopen(run);
+        NetworkController.current.masterServerIp = "nohost.invalid";
+        run.Do("click singleplayer/World1/Levels/1.2", "click Canvas/EnemyPanel/start_button", "wait 0.5");
+        Assert.Null(Find("Canvas/New Game Object"));
     }
 }

@@ -61,6 +61,13 @@ public class StartupTests
         Assert.Equal(Misc("wrong_game_version"), Text("Canvas/StatusText"));
         Assert.False(Usable("Canvas/StartButton"));
         Assert.Empty(refusing.Requests("cards.php"));
+
+        // The Server goes away during the download: its error stays.
+        File.WriteAllText("settings.ini", "");
+        Launch(run, "updater");
+        run.Server.Stop();
+        run.Do("click Canvas/ConfirmDownloadPanel/DownloadButton", "wait 0.5");
+        Assert.StartsWith(Misc("error_retrieving_data", ""), Text("Canvas/StatusText"));
     }
 
     [Fact]

@@ -183,6 +183,7 @@ public class MainMenuController : MonoBehaviour
                 }
             }
         }
+        www.Dispose();
         updateServerList();
         multiplayerPanelLoadingIndicator.gameObject.SetActive(false);
     }
@@ -202,7 +203,7 @@ public class MainMenuController : MonoBehaviour
             GameObject obj = Instantiate(serverEntryPrefab, serverlistPanel); //add all as children to the server list parent
             ServerEntry se = obj.GetComponent<ServerEntry>();
             se.setData(data.servername, data.ip, data.port, data.player_amount, data.has_password);
-            se.gameObject.SetActive(data.servername.Contains(multiplayerServerFilter.text));
+            se.gameObject.SetActive(data.servername.ToLower().Contains(multiplayerServerFilter.text.ToLower()));
         }
     }
 

@@ -61,6 +61,7 @@ public class TcpSocket
 
     string buffer = "";
     string read_buffer = "";
+    Decoder decoder = Encoding.UTF8.GetDecoder();
 
     public TcpSocket(TcpClient client)
     {
@@ -99,7 +100,8 @@ public class TcpSocket
         {
             return null;
         }
-        string reading = Encoding.UTF8.GetString(data, 0, size);
+        char[] chars = new char[size];
+        string reading = new string(chars, 0, decoder.GetChars(data, 0, size, chars, 0));
         reading = read_buffer + reading;
         reading = reading.Replace(char.ToString('\0'), "");
         if (reading.EndsWith(packet_end_indicator+""))
@@ -162,7 +164,13 @@ public class TcpSocket
 
     public void close()
     {
-        Send(new Packet(packet_end_indicator + "", new string[0]));
+        try
+        {
+            writeLine(new Packet(packet_end_indicator + "", new string[0]).ToString());
+        }
+        catch
+        {
+        }
         stream.Close();
         stream.Dispose();
         client.Close();

@@ -171,6 +171,8 @@ public class Updater : UnityEngine.MonoBehaviour
             if (www.isNetworkError || www.isHttpError)
             {
                 text_label.text = string.Format(Translator.getMiscTranslation("error_retrieving_data"), www.error);
+                www.Dispose();
+                yield break;
             }
             else
             {
@@ -179,6 +181,7 @@ public class Updater : UnityEngine.MonoBehaviour
                 {
                     yield return new UnityEngine.WaitForEndOfFrame();
                     string[] data_split = www.downloadHandler.text.Split('\t');
+                    www.Dispose();
 
                     //Convert new data
                     DoConvert(data_split);
@@ -192,6 +195,7 @@ public class Updater : UnityEngine.MonoBehaviour
                 else
                 {
                     //Get out of loop, as we have got all data
+                    www.Dispose();
                     break;
                 }
             }
@@ -262,14 +266,14 @@ public class Updater : UnityEngine.MonoBehaviour
 
         //Create image files
         tmp = System.Convert.FromBase64String(card_data[4].Replace("data:image/png;base64,", ""));
-        using (var imageFile = new System.IO.FileStream(prefix + "data/" + card_data[0] + "/monster.png", System.IO.FileMode.OpenOrCreate))
+        using (var imageFile = new System.IO.FileStream(prefix + "data/" + card_data[0] + "/monster.png", System.IO.FileMode.Create))
         {
             imageFile.Write(tmp, 0, tmp.Length);
             imageFile.Flush();
         }
 
         tmp = System.Convert.FromBase64String(card_data[5].Replace("data:image/png;base64,", ""));
-        using (var imageFile = new System.IO.FileStream(prefix + "data/" + card_data[0] + "/background.png", System.IO.FileMode.OpenOrCreate))
+        using (var imageFile = new System.IO.FileStream(prefix + "data/" + card_data[0] + "/background.png", System.IO.FileMode.Create))
         {
             imageFile.Write(tmp, 0, tmp.Length);
             imageFile.Flush();
