@@ -152,7 +152,7 @@ public class Updater : UnityEngine.MonoBehaviour
 
     IEnumerator DoDownload()
     {
-        //Run until we have recieved all data
+        //Run until we have recieved all data or a request fails
         while(true)
         {
             //Build url to get just one card each time
