@@ -100,7 +100,7 @@ public class TcpSocket
         {
             return null;
         }
-        char[] chars = new char[size];
+        char[] chars = new char[Encoding.UTF8.GetMaxCharCount(size)];
         string reading = new string(chars, 0, decoder.GetChars(data, 0, size, chars, 0));
         reading = read_buffer + reading;
         reading = reading.Replace(char.ToString('\0'), "");
