@@ -131,9 +131,17 @@ public class MenuTests
         Do(run, "click D:SavePanel/Save", "wait 0.3");
         Assert.Equal("0\tStarter\t0\t1\t4\t2\t2\t1\t5\t1\t7\t1", run.Server.Requests("savedeck.php")[1].Field("deckdata"));
         Assert.Equal(cats, CardNames("D:DeckCards"));
+        // A failed save still shows the chosen deck; an empty card list is told.
+        using var none = new Server("none", 0, 0, new string[0]) { Output = null };
+        none.Start();
+        NetworkController.current.serverListUrl = none.Url;
+        Do(run, "click D:Cards/Card(Clone)#1", "set A:Slider 2", "click A:OK", "click D:Decks/DeckEntry(Clone)#1", "wait 0.1", "click D:SavePanel/Save", "wait 0.3");
+        Assert.Equal(5, CardNames("D:DeckCards").Length);
 
         Do(run, "click D:Monsters", "type D:Search fire", "wait 0.3");
         Assert.Equal(new[] { "Fireball x2" }, CardNames("D:Cards"));
+        Do(run, "click D:Back", "click U:Decks", "wait 0.3");
+        Assert.True(On("Canvas/Menu/ErrorPanel") && !On("Canvas/Menu/LoadingPanel"));
     }
 
     [Fact]
@@ -165,7 +173,7 @@ public class MenuTests
         Assert.Equal(new[] { "Knight Commander ", "Fire Drake ", "Healing Light ", "Mirror Trap " }, CardNames("S:PackDisplay/Cards"));
         Assert.True(Usable("S:PackDisplay/Buy") && !Usable("S:PackDisplay/Open"));
         Do(run, "click S:PackDisplay/Buy", "wait 0.3", "click S:PackDisplay/Buy", "wait 0.3");
-        Assert.Equal(("Coins: 0", "x2"), (Text("S:Coins"), Text("S:Packs/Pack(Clone)#2/amountText")));
+        Assert.Equal(("0", "x2"), (Text("S:Coins"), Text("S:Packs/Pack(Clone)#2/amountText")));
         Assert.True(!Usable("S:PackDisplay/Buy") && Usable("S:PackDisplay/Open"));
 
         Do(run, "click S:PackDisplay/Open", "wait 0.3");

@@ -65,6 +65,7 @@ public class DeckManager : MonoBehaviour
         if (www.isNetworkError || www.isHttpError)
         {
             MainMenuController.current.showErrorPanel(string.Format(Translator.getMiscTranslation("deck_loading_error"), www.error));
+            MainMenuController.current.hideLoadingPanel();
         }
         else
         {
@@ -76,6 +77,7 @@ public class DeckManager : MonoBehaviour
                 if (receivedcards == null)
                 {
                     MainMenuController.current.showErrorPanel(string.Format(Translator.getMiscTranslation("deck_loading_error"), "Incomplete deck data"));
+                    MainMenuController.current.hideLoadingPanel();
                 }
                 else
                 {
@@ -86,7 +88,13 @@ public class DeckManager : MonoBehaviour
                     StartCoroutine(loadDecks());
                 }
             }
+            else
+            {
+                MainMenuController.current.showErrorPanel(string.Format(Translator.getMiscTranslation("deck_loading_error"), "No card data"));
+                MainMenuController.current.hideLoadingPanel();
+            }
         }
+        www.Dispose();
     }
 
     public IEnumerator loadDecks()
@@ -119,6 +127,7 @@ public class DeckManager : MonoBehaviour
                 showDeckSelection();
             }
         }
+        www.Dispose();
         MainMenuController.current.hideLoadingPanel();
     }
 
@@ -212,7 +221,7 @@ public class DeckManager : MonoBehaviour
             did_save = false;
             showSavePanel();
 
-            while(did_changes)
+            while(did_changes && (did_save || savePanel.gameObject.activeSelf))
             {
                 yield return new WaitForEndOfFrame();
             }
@@ -230,6 +239,7 @@ public class DeckManager : MonoBehaviour
                 }
                 yield return new WaitForEndOfFrame();
             }
+            did_changes = false;
             selectedDeckIndex = chosenDeckIndex;
         }
 
@@ -323,13 +333,15 @@ public class DeckManager : MonoBehaviour
         }
         else
         {
-            if (int.Parse(inputField.text) > amountPanel.GetComponentInChildren<UnityEngine.UI.Slider>().maxValue)
+            int amount;
+            int.TryParse(inputField.text, out amount);
+            if (amount > amountPanel.GetComponentInChildren<UnityEngine.UI.Slider>().maxValue)
             {
                 inputField.text = amountPanel.GetComponentInChildren<UnityEngine.UI.Slider>().maxValue + "";
             }
             else
             {
-                amountPanel.GetComponentInChildren<UnityEngine.UI.Slider>().value = int.Parse(inputField.text);
+                amountPanel.GetComponentInChildren<UnityEngine.UI.Slider>().value = amount;
             }
         }
     }
@@ -477,8 +489,13 @@ public class DeckManager : MonoBehaviour
         }
         else
         {
-            MainMenuController.current.showErrorPanel(Translator.getMiscTranslation(www.downloadHandler.text));
+            did_save = false;
+            if (!www.isNetworkError && !www.isHttpError)
+            {
+                MainMenuController.current.showErrorPanel(Translator.getMiscTranslation(www.downloadHandler.text));
+            }
         }
+        www.Dispose();
     }
 
     public void FilterCards()

@@ -163,9 +163,10 @@ public class UserInfo : MonoBehaviour
             else
             {
                 color.normalColor = Color.white;
-                color.highlightedColor = new Color(245, 245, 245);
+                color.highlightedColor = new Color(245 / 255f, 245 / 255f, 245 / 255f);
                 rdyTick.gameObject.SetActive(false);
             }
+            rdyButton.colors = color;
         }
     }
 
@@ -201,6 +202,7 @@ public class UserInfo : MonoBehaviour
         doc.LoadXml(webRequest.downloadHandler.text);
         
         string tex_url = doc.SelectNodes("profile/avatarMedium").Item(0).InnerText;
+        webRequest.Dispose();
 
         webRequest = UnityWebRequestTexture.GetTexture(tex_url);
 
@@ -208,6 +210,7 @@ public class UserInfo : MonoBehaviour
 
         Texture2D avatar = ((DownloadHandlerTexture)webRequest.downloadHandler).texture;
         Sprite sprite = Sprite.Create(avatar, new Rect(0.0f, 0.0f, avatar.width, avatar.height), new Vector2(0.5f, 0.5f));
+        webRequest.Dispose();
 
         image.sprite = sprite;
     }

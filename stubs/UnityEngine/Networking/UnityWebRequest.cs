@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine.Networking
 {
-    public partial class UnityWebRequest
+    public partial class UnityWebRequest : IDisposable
     {
         static readonly HttpClient s_Client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
@@ -71,6 +71,9 @@ namespace UnityEngine.Networking
                 m_Done = true;
             }
         }
+
+        // Releases what was received.
+        public void Dispose() => downloadHandler.ReceiveData(null);
 
         void Fail(string message)
         {

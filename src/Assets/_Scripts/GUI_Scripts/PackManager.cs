@@ -52,9 +52,11 @@ public class PackManager : MonoBehaviour
             if(www.downloadHandler.text.Length > 0)
             {
                 yield return www.downloadHandler.text;
+                www.Dispose();
                 yield break;
             }
         }
+        www.Dispose();
         yield return "";
     }
 
@@ -128,6 +130,7 @@ public class PackManager : MonoBehaviour
                 coinDisplay.text = coins.ToString("N0", CultureInfo.CurrentCulture);
             }
         }
+        www.Dispose();
 
         www = UnityWebRequest.Get(NetworkController.current.serverListUrl + "packs.php?userid=" + Userdata.current.userid + "&load_images=" + (loadImages ? "true" : "false"));
         yield return www.SendWebRequest();
@@ -151,7 +154,7 @@ public class PackManager : MonoBehaviour
                     if (loadImages)
                     {
                         byte[] bytes = Convert.FromBase64String(pack_data[2].Replace("data:image/png;base64,", ""));
-                        using (FileStream fs = new FileStream(path + pack_data[0] + ".png", FileMode.OpenOrCreate))
+                        using (FileStream fs = new FileStream(path + pack_data[0] + ".png", FileMode.Create))
                         {
                             fs.Write(bytes, 0, bytes.Length);
                             fs.Flush();
@@ -174,6 +177,7 @@ public class PackManager : MonoBehaviour
                 }
             }
         }
+        www.Dispose();
         MainMenuController.current.hideLoadingPanel();
     }
 
@@ -221,11 +225,12 @@ public class PackManager : MonoBehaviour
         if (www.downloadHandler.text == "1")
         {
             coins -= lastClickedPack.price;
-            coinDisplay.text = "Coins: " + coins.ToString("N0", new CultureInfo("de-DE"));
+            coinDisplay.text = coins.ToString("N0", CultureInfo.CurrentCulture);
             lastClickedPack.amount++;
             lastClickedPack.update();
             lastClickedPack.OnPointerClick(null);
         }
+        www.Dispose();
     }
 
     public void openPack()
@@ -274,6 +279,7 @@ public class PackManager : MonoBehaviour
                 }
             }
         }
+        www.Dispose();
         MainMenuController.current.hideLoadingPanel();
     }
 
