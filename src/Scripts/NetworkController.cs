@@ -560,12 +560,12 @@ public class NetworkController : MonoBehaviour {
 					GameMenuController.current.checkRoundEffects();
 					break;
 				case "buildplatform":
-					Vector2 pos = parseVector2(r.parameter[0]);
-					MapController.current.buildPlatform(pos);
+					Vector2 buildPos = parseVector2(r.parameter[0]);
+					MapController.current.buildPlatform(buildPos);
 					break;
 				case "destroyplatform":
-					Vector2 pos2 = parseVector2(r.parameter[0]);
-					MapController.current.destroyPlatform(pos2);
+					Vector2 destroyPos = parseVector2(r.parameter[0]);
+					MapController.current.destroyPlatform(destroyPos);
 					break;
 				case "setselectedcard":
 					ClientController.current._selected_card = int.Parse(r.parameter[0]);
@@ -579,7 +579,7 @@ public class NetworkController : MonoBehaviour {
                     {
 						string name = r.parameter[0];
 						Card card = CardManager.current.all_cards[int.Parse(r.parameter[1])];
-						Vector2 pos3 = parseVector2(r.parameter[2]);
+						Vector2 effectPos = parseVector2(r.parameter[2]);
 
 						if (card.cardType == CardType.MONSTER)
 						{
@@ -588,17 +588,17 @@ public class NetworkController : MonoBehaviour {
 						else if (card.cardType == CardType.MAGIC)
 						{
 							Notification.showNotification(int.Parse(r.parameter[1]), string.Format(Translator.getMiscTranslation("summon_message_effect"), name, card.CardName));
-							GameObject cardeffect = Instantiate(Objects.current.cardEffect, new Vector3(pos3.x, 0, pos3.y), Objects.current.cardEffect.transform.rotation);
+							GameObject cardeffect = Instantiate(Objects.current.cardEffect, new Vector3(effectPos.x, 0, effectPos.y), Objects.current.cardEffect.transform.rotation);
 							cardeffect.GetComponentInChildren<SpriteRenderer>().sprite = card.MonsterImage;
 							cardeffect.GetComponentInChildren<TextMesh>().text = card.attackRange == 0 ? "" : "" + card.attackRange;
 							GameMenuController.current.removeAtRound.Add(cardeffect, GameMenuController.current.round + card.attackRange);
 						}
 						else if (card.cardType == CardType.TRAP)
 						{
-							GameObject cardeffect = Instantiate(Objects.current.cardEffect, new Vector3(pos3.x, 0, pos3.y), Objects.current.cardEffect.transform.rotation);
+							GameObject cardeffect = Instantiate(Objects.current.cardEffect, new Vector3(effectPos.x, 0, effectPos.y), Objects.current.cardEffect.transform.rotation);
 							cardeffect.GetComponentInChildren<SpriteRenderer>().sprite = card.MonsterImage;
 							cardeffect.GetComponentInChildren<TextMesh>().text = "";
-							GameMenuController.current.trap_effects.Add(cardeffect, pos3);
+							GameMenuController.current.trap_effects.Add(cardeffect, effectPos);
 						}
 						break;
                     }
@@ -606,46 +606,45 @@ public class NetworkController : MonoBehaviour {
                     {
 						string name = r.parameter[0];
 						Card card = CardManager.current.all_cards[int.Parse(r.parameter[1])];
-						Vector2 pos3 = parseVector2(r.parameter[2]);
+						Vector2 effectPos = parseVector2(r.parameter[2]);
 
 						Notification.showNotification(int.Parse(r.parameter[1]), string.Format(Translator.getMiscTranslation("trap_triggered"), card.CardName, name));
 
-						GameObject cardeffect = Instantiate(Objects.current.cardEffect, new Vector3(pos3.x, 0, pos3.y), Objects.current.cardEffect.transform.rotation);
+						GameObject cardeffect = Instantiate(Objects.current.cardEffect, new Vector3(effectPos.x, 0, effectPos.y), Objects.current.cardEffect.transform.rotation);
 						cardeffect.GetComponentInChildren<SpriteRenderer>().sprite = card.MonsterImage;
 						cardeffect.GetComponentInChildren<TextMesh>().text = card.attackRange == 0 ? "" : "" + card.attackRange;
 						GameMenuController.current.removeAtRound.Add(cardeffect, GameMenuController.current.round + card.attackRange);
 						break;
                     }
 				case "removecardeffect":
-					Vector2 pos4 = parseVector2(r.parameter[0]);
-					List<GameObject> added = new List<GameObject>();
+					Vector2 trapPos = parseVector2(r.parameter[0]);
+					List<GameObject> removed = new List<GameObject>();
 
-					foreach (KeyValuePair<GameObject, Vector2> g in GameMenuController.current.trap_effects)
+					foreach (KeyValuePair<GameObject, Vector2> effect in GameMenuController.current.trap_effects)
 					{
-						Vector2 p1 = g.Value;
-						if (p1.Equals(pos4))
+						if (effect.Value.Equals(trapPos))
 						{
-							Destroy(g.Key);
-							added.Add(g.Key);
+							Destroy(effect.Key);
+							removed.Add(effect.Key);
 						}
 					}
 
-					foreach (GameObject g1 in added)
+					foreach (GameObject trap in removed)
 					{
-						GameMenuController.current.trap_effects.Remove(g1);
+						GameMenuController.current.trap_effects.Remove(trap);
 					}
 					break;
 				case "updateunit":
 					Vector2 canMovePos = parseVector2(r.parameter[0]);
-					PlayerUnit pu1 = PlayerUnit.getByPos(canMovePos);
+					PlayerUnit updatedUnit = PlayerUnit.getByPos(canMovePos);
 
-					pu1.canMoveIn = byte.Parse(r.parameter[1]);
+					updatedUnit.canMoveIn = byte.Parse(r.parameter[1]);
 					break;
 				case "overridevalue":
 					Vector2 overridePos = parseVector2(r.parameter[0]);
-					PlayerUnit pu2 = PlayerUnit.getByPos(overridePos);
+					PlayerUnit overriddenUnit = PlayerUnit.getByPos(overridePos);
 
-					pu2.overrideValue(r.parameter[1], int.Parse(r.parameter[2]));
+					overriddenUnit.overrideValue(r.parameter[1], int.Parse(r.parameter[2]));
 					break;
 				case "moveunit":
 					Vector2 currentPos = parseVector2(r.parameter[0]);
@@ -659,26 +658,26 @@ public class NetworkController : MonoBehaviour {
 					}
 					break;
 				case "playattackeffect":
-					Vector2 currentPosa = parseVector2(r.parameter[0]);
-					float anglea = float.Parse(r.parameter[1], CultureInfo.InvariantCulture);
+					Vector2 attackerPos = parseVector2(r.parameter[0]);
+					float attackAngle = float.Parse(r.parameter[1], CultureInfo.InvariantCulture);
 
-					PlayerUnit pu12 = PlayerUnit.getByPos(currentPosa);
-					if (pu12 != null)
+					PlayerUnit attacker = PlayerUnit.getByPos(attackerPos);
+					if (attacker != null)
 					{
-						ClientController.current.spawnAttackEffect(pu12.transform.position, pu12.unit_id, anglea);
+						ClientController.current.spawnAttackEffect(attacker.transform.position, attacker.unit_id, attackAngle);
 					}
 					break;
 				case "killunit":
-					Vector2 currentPosa2 = parseVector2(r.parameter[0]);
+					Vector2 killedPos = parseVector2(r.parameter[0]);
 
-					PlayerUnit pu13 = PlayerUnit.getByPos(currentPosa2);
-					if (pu13.mainUnit)
+					PlayerUnit killedUnit = PlayerUnit.getByPos(killedPos);
+					if (killedUnit.mainUnit)
 					{
-						GameMenuController.current.playerList[pu13.owning_player].gameObject.SetActive(false);
+						GameMenuController.current.playerList[killedUnit.owning_player].gameObject.SetActive(false);
 					}
 
-					ClientController.current.spawnDyingUnit(pu13.transform.position, MapManager.current.team_colors[pu13.owning_player], pu13.unit_id);
-					Destroy(pu13.gameObject);
+					ClientController.current.spawnDyingUnit(killedUnit.transform.position, MapManager.current.team_colors[killedUnit.owning_player], killedUnit.unit_id);
+					Destroy(killedUnit.gameObject);
 					break;
 				case "youlost":
 					ClientController.current.cards.Clear();
@@ -724,11 +723,11 @@ public class NetworkController : MonoBehaviour {
                     }
 				case "bosshealth":
 					{
-						PlayerUnit[] units1 = FindObjectsOfType<PlayerUnit>();
+						PlayerUnit[] allUnits = FindObjectsOfType<PlayerUnit>();
 
-						for (int i = 0; i < units1.Length; i++)
+						for (int i = 0; i < allUnits.Length; i++)
 						{
-							PlayerUnit unit = units1[i];
+							PlayerUnit unit = allUnits[i];
 							if (unit.mainUnit && unit.owning_player == int.Parse(r.parameter[0]))
 							{
 								unit.GetComponentInChildren<BossLife>().setHealth(int.Parse(r.parameter[1]));
@@ -789,12 +788,12 @@ public class NetworkController : MonoBehaviour {
 						break;
                     }
 				case "unithealth":
-					Vector2 currentPos2 = parseVector2(r.parameter[0]);
-					PlayerUnit pu14 = PlayerUnit.getByPos(currentPos2);
+					Vector2 unitPos = parseVector2(r.parameter[0]);
+					PlayerUnit changedUnit = PlayerUnit.getByPos(unitPos);
 
-					if(pu14!=null)
+					if(changedUnit!=null)
                     {
-						pu14.updateHealth(int.Parse(r.parameter[1]));
+						changedUnit.updateHealth(int.Parse(r.parameter[1]));
 					}
 					break;
 				case "setplatformowner":
@@ -821,11 +820,11 @@ public class NetworkController : MonoBehaviour {
 					break;
 				case "reaction":
                     {
-						PlayerUnit[] units1 = FindObjectsOfType<PlayerUnit>();
+						PlayerUnit[] allUnits = FindObjectsOfType<PlayerUnit>();
 
-						for (int i = 0; i < units1.Length; i++)
+						for (int i = 0; i < allUnits.Length; i++)
 						{
-							PlayerUnit unit = units1[i];
+							PlayerUnit unit = allUnits[i];
 							if (unit.mainUnit && unit.owning_player == int.Parse(r.parameter[0]))
 							{
 								GameObject react = Instantiate(GameMenuController.current.reactionBubblePrefab);
@@ -847,14 +846,14 @@ public class NetworkController : MonoBehaviour {
                     }
 				case "toomuchcardsinhand":
                     {
-						int maxC = int.Parse(r.parameter[0]);
-						GameMenuController.current.maxCards = maxC;
-						if(ClientController.current.cards.Count-maxC==1)
+						int maxCards = int.Parse(r.parameter[0]);
+						GameMenuController.current.maxCards = maxCards;
+						if(ClientController.current.cards.Count-maxCards==1)
                         {
-							GameMenuController.current.dropCardText.text = string.Format(Translator.getMiscTranslation("card_hand_limit_reached.single"), ClientController.current.cards.Count - maxC);
+							GameMenuController.current.dropCardText.text = string.Format(Translator.getMiscTranslation("card_hand_limit_reached.single"), ClientController.current.cards.Count - maxCards);
 						} else
                         {
-							GameMenuController.current.dropCardText.text = string.Format(Translator.getMiscTranslation("card_hand_limit_reached.multiple"), ClientController.current.cards.Count - maxC);
+							GameMenuController.current.dropCardText.text = string.Format(Translator.getMiscTranslation("card_hand_limit_reached.multiple"), ClientController.current.cards.Count - maxCards);
 						}
 						GameMenuController.current.dropCardPanel.gameObject.SetActive(true);
                     }
@@ -882,7 +881,7 @@ public class NetworkController : MonoBehaviour {
 		yield return new WaitForSeconds(1);
 		if (ClientController.isMyTurn)
         {
-			GameMenuController.current.RequestNextTurnIfPhase(1);
+			GameMenuController.current.RequestNextTurnIfPhase((int)Phases.DRAW_PHASE);
 		}
     }
 }
