@@ -149,7 +149,7 @@ public class AngleCircle : MonoBehaviour {
                     if (target == null || target.owning_player == ClientController.getMyPlayerNum() || ClientController.isInTeam(target.owning_player) || pu.already_attacked.Contains(pos))
                         continue;
 
-                    var marker = Instantiate(MapManager.current.attackMarker, target.transform);
+                    Instantiate(MapManager.current.attackMarker, target.transform);
                 }
             }
         }

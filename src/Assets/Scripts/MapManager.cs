@@ -403,11 +403,11 @@ public class MapManager : MonoBehaviour
         {
             go.transform.parent = captureBaseParent;
 
-            var m = Instantiate(Objects.current.flagObject, go.transform);
+            var flag = Instantiate(Objects.current.flagObject, go.transform);
 
             if (p.captured_by_player >= 0)
             {
-                m.GetComponent<SpriteRenderer>().color = MapManager.current.team_colors[p.captured_by_player];
+                flag.GetComponent<SpriteRenderer>().color = MapManager.current.team_colors[p.captured_by_player];
                 go.GetComponent<MeshRenderer>().materials[0].color = MapManager.current.team_colors[p.captured_by_player];
             }
         }

@@ -198,12 +198,12 @@ public class PackManager : MonoBehaviour
         string[] card_id_list = cards.Split('\n');
         foreach (string str in card_id_list)
         {
-            int id2 = int.Parse(str);
-            if (CardManager.current.all_cards.ContainsKey(id2))
+            int card_id = int.Parse(str);
+            if (CardManager.current.all_cards.ContainsKey(card_id))
             {
                 Deck.DeckCard cur_card = new Deck.DeckCard();
                 cur_card.card_amount = 0;
-                cur_card.card_id = id2;
+                cur_card.card_id = card_id;
 
                 GameObject card = Instantiate(cardObjectPrefab, packContentParent);
                 card.GetComponent<CardObjectInPackMenu>().updateElement(cur_card);
@@ -290,9 +290,9 @@ public class PackManager : MonoBehaviour
 
     public void openAllPacks()
     {
-        foreach (CardReveal cr2 in reavealPanel.GetComponentsInChildren<CardReveal>())
+        foreach (CardReveal reveal in reavealPanel.GetComponentsInChildren<CardReveal>())
         {
-            cr2.OnPointerClick(null);
+            reveal.OnPointerClick(null);
         }
         reavealPanel.GetComponentsInChildren<Button>()[0].GetComponent<RectTransform>().localScale = new Vector3(0, 1, 1);
         reavealPanel.GetComponentsInChildren<Button>()[1].GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);

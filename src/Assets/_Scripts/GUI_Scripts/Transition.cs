@@ -29,9 +29,9 @@ public class Transition : MonoBehaviour
     public static void addToObject(GameObject obj, Type type, Vector3 target, float speed)
     {
         Transition[] other_transition = obj.GetComponents<Transition>();
-        foreach (Transition tt2 in other_transition)
+        foreach (Transition other in other_transition)
         {
-            Destroy(tt2);
+            Destroy(other);
         }
 
         Transition t = obj.AddComponent<Transition>();
