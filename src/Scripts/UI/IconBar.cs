@@ -48,7 +48,7 @@ public class IconBar : MonoBehaviour
         //Remove old icons
         icons.Clear();
 
-        float width = rectTransform.sizeDelta.x / (float)(count / 2) * 0.95f;
+        float width = rectTransform.sizeDelta.x / (count / 2) * 0.95f;
 
         //Update the grid cell size
         layout.cellSize = new Vector2(width, layout.cellSize.y);

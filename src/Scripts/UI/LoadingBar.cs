@@ -29,7 +29,7 @@ public class LoadingBar : MonoBehaviour
     {
         loadingText.text = value + " / " + max_value;
 
-        setPercentage((float)value / (float)max_value * 100f);
+        setPercentage((float)value / max_value * 100f);
     }
 
     void FixedUpdate()
@@ -50,8 +50,8 @@ public class LoadingBar : MonoBehaviour
 
         var emission = ps.emission;
         var rate = emission.rateOverTime;
-        rate.constantMin = (int)((float)main.maxParticles * 0.3f);
-        rate.constantMax = (int)((float)main.maxParticles * 0.5f);
+        rate.constantMin = (int)(main.maxParticles * 0.3f);
+        rate.constantMax = (int)(main.maxParticles * 0.5f);
         emission.rateOverTime = rate;
 
         var shape = ps.shape;

@@ -25,7 +25,7 @@ public class MeshCanvasRenderer : MonoBehaviour
         texture = new RenderTexture((int)size.x, (int)size.y, 24);
 
         //Create render object and position of camera
-        GameObject render_object = Instantiate(renderObject, anchor, Quaternion.identity) as GameObject;
+        GameObject render_object = Instantiate(renderObject, anchor, Quaternion.identity);
         camera_object.transform.position = render_object.transform.position + render_object.transform.forward * forward;
         camera_object.transform.position += Vector3.up * up;
         camera_object.transform.LookAt(render_object.transform);
@@ -59,8 +59,8 @@ public class MeshCanvasRenderer : MonoBehaviour
 
         GetComponent<Image>().sprite = Sprite.Create(texture2D, new Rect(0, 0, texture2D.width, texture2D.height), new Vector3(0.5f, 0.5f));
 
-        DestroyImmediate(render_object.gameObject);
-        DestroyImmediate(camera_object.gameObject);
+        DestroyImmediate(render_object);
+        DestroyImmediate(camera_object);
         Destroy(texture);
     }
 }

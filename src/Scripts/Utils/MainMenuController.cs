@@ -212,8 +212,8 @@ public class MainMenuController : MonoBehaviour
         foreach (Transform child in serverlistPanel)
         {
             GameObject go = child.gameObject;
-            ServerEntry se = go.gameObject.GetComponentInChildren<ServerEntry>(true);
-            go.gameObject.SetActive(se.filter_string.ToLower().Contains(multiplayerServerFilter.text.ToLower()));
+            ServerEntry se = go.GetComponentInChildren<ServerEntry>(true);
+            go.SetActive(se.filter_string.ToLower().Contains(multiplayerServerFilter.text.ToLower()));
         }
     }
 
