@@ -133,7 +133,7 @@ public class DeckManager : MonoBehaviour
 
     public void updateReceivedCardsDisplay()
     {
-        //Delete All Destroy
+        //Destroy the old entries
         foreach (Transform child in received_cards_parent)
         {
             Destroy(child.gameObject);
@@ -244,7 +244,7 @@ public class DeckManager : MonoBehaviour
         }
 
 
-        //Delete All Destroy
+        //Destroy the old entries
         foreach (Transform child in deck_cards_parent)
         {
             Destroy(child.gameObject);

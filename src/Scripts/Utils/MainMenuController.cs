@@ -191,13 +191,13 @@ public class MainMenuController : MonoBehaviour
     public void updateServerList()
     {
         join_password_panel.gameObject.SetActive(false);
-        //Delete All Destroy
+        //Destroy the old entries
         foreach (Transform child in serverlistPanel)
         {
             Destroy(child.gameObject);
         }
 
-        //Create for Each Server one beginning.
+        //Create an entry for each server
         foreach (ServerData data in servers)
         {
             GameObject obj = Instantiate(serverEntryPrefab, serverlistPanel); //add all as children to the server list parent

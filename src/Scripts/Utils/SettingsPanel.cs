@@ -62,7 +62,7 @@ public class SettingsPanel : MonoBehaviour
 
     public void setCamMovementSpeed(Slider slider)
     {
-        Userdata.current.camMovementSpeed = Mathf.Round(slider.value * 100) / 100; ;
+        Userdata.current.camMovementSpeed = Mathf.Round(slider.value * 100) / 100;
         Userdata.current.Save();
     }
 
